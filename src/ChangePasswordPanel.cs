@@ -1,4 +1,3 @@
-using Calrevex_OL;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;

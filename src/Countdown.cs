@@ -223,3 +223,13 @@ public class Countdown : MonoBehaviour
         pauseBtn.gameObject.SetActive(false);
     }
 }
+
+/// <summary>
+/// 时间单位，加减时间按钮用
+/// </summary>
+public enum UnitTime
+{
+    Hour,
+    Minute,
+    Second
+}

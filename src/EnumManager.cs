@@ -53,3 +53,28 @@ public class EnumManager : Singleton<EnumManager> {
         return theBookType;
     }
 }
+
+/// <summary>
+/// 场景，GetSceneName 给出场景文件名
+/// </summary>
+public enum Scenes
+{
+    Login,
+    Start,
+    PKSet,
+    SelectGame,
+    GameScene,
+    E_BooksStart,
+    E_BookMain,
+    Loading
+}
+
+/// <summary>
+/// 课本类型，GetBookTypeByString 由 "tk"/"tka"/"dictionary" 得出
+/// </summary>
+public enum BookType
+{
+    TK,
+    TKA,
+    DICTIONARY
+}

@@ -245,3 +245,15 @@ public class MyUIEvent : MonoBehaviour, IPointerEnterHandler, IPointerClickHandl
     }
     #endregion
 }
+
+/// <summary>
+/// 鼠标事件类型，SetEvent 按类型设置委托
+/// </summary>
+public enum UIEventType
+{
+    PointerEnter,
+    PointerClick,
+    PointerUp,
+    PointerExit,
+    PointerDown
+}

@@ -1,10 +1,8 @@
-using new_RoomSystem;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using RoomNameSpace;
 using System.Linq;
 
 /// <summary>

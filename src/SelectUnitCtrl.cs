@@ -1,8 +1,6 @@
-using new_RoomSystem;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using RoomNameSpace;
 
 /// <summary>
 /// Lists the units of one book as toggles and reports each toggle change through the delegate set

@@ -1,5 +1,4 @@
 using new_Engine;
-using new_RoomSystem;
 using Photon.Pun;
 using Photon.Realtime;
 using System.Collections.Generic;

@@ -20,6 +20,18 @@ namespace WELVEVIO
         public List<string> UserIds;
     }
 
+    /// <summary>
+    /// 房间阶段：设置--》选择--》准备--》开始--》结算；其整数值即 OLRoomData.StateCode
+    /// </summary>
+    public enum OLRoomState
+    {
+        Set,
+        Select,
+        Ready,
+        Run,
+        Finish
+    }
+
     [Serializable]
     public class OLStudyData
     {

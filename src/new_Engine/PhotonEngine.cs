@@ -3,10 +3,8 @@ using LitJson;
 using Photon.Pun;
 using Photon.Realtime;
 using System.Collections.Generic;
-using TalkyDesk;
 using UnityEngine;
 using UnityEngine.Networking;
-using UnityUI;
 
 
 namespace new_Engine
