@@ -231,11 +231,13 @@ public static class Player
     {
         foreach (GameObject root in under == null ? Engine.Roots.ToList() : new List<GameObject> { under })
         {
-            Print(root.transform, "");
+            Print(root.transform, PathOf(root.transform.parent));
         }
     }
 
-    static void Print(Transform t, string indent)
+    static string PathOf(Transform t) => t == null ? "" : PathOf(t.parent) + t.name + "/";
+
+    static void Print(Transform t, string prefix)
     {
         if (!t.gameObject.activeInHierarchy)
         {
@@ -272,10 +274,10 @@ public static class Player
                     break;
             }
         }
-        Console.WriteLine(indent + t.name + (states.Count > 0 ? "  " + string.Join("  ", states) : ""));
+        Console.WriteLine(prefix + t.name + (states.Count > 0 ? "  " + string.Join("  ", states) : ""));
         foreach (Transform child in t)
         {
-            Print(child, indent + "  ");
+            Print(child, prefix + t.name + "/");
         }
     }
 }
