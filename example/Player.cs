@@ -34,7 +34,7 @@ public static class Player
             input.CompleteAdding();
         }) { IsBackground = true }.Start();
         SceneManager.LoadScene("Login");
-        Frame();
+        Wait(0.5f);
         while (!Application.HasQuit)
         {
             if (!input.TryTake(out string line, 30))
@@ -47,21 +47,28 @@ public static class Player
                 continue;
             }
             Console.WriteLine("> " + line);
-            Engine.Guard(() => Run(line.Trim()));
+            try
+            {
+                Run(line.Trim());
+            }
+            catch (ArgumentException e)
+            {
+                Console.WriteLine(e.Message);
+            }
             Frame();
         }
         Console.WriteLine("[player] stopped");
     }
 
     /// <summary>Runs frames until the real time caught up.</summary>
-    static void Frame()
+    public static void Frame()
     {
         float now = (float)clock.Elapsed.TotalSeconds;
         Engine.Step(Math.Max(now - lastFrame, 0.001f));
         lastFrame = now;
     }
 
-    static void Wait(float seconds)
+    public static void Wait(float seconds)
     {
         float end = (float)clock.Elapsed.TotalSeconds + seconds;
         while (clock.Elapsed.TotalSeconds < end && !Application.HasQuit)
@@ -71,7 +78,7 @@ public static class Player
         }
     }
 
-    static void Run(string line)
+    public static void Run(string line)
     {
         List<string> words = line.Split(' ').ToList();
         string rest = line.Substring(words[0].Length).Trim();
@@ -131,7 +138,7 @@ public static class Player
     static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
 
     /// <summary>An object by its path from a root, inactive ones included.</summary>
-    static GameObject Find(string path)
+    public static GameObject Find(string path)
     {
         string[] parts = path.Split('/');
         foreach (GameObject root in Engine.Roots.Where(r => r.name == parts[0]))

@@ -67,6 +67,12 @@ namespace UnityEngine
             return fallback;
         }
 
+        internal static void Restart()
+        {
+            wantsToQuit = null;
+            HasQuit = false;
+        }
+
         /// <summary>Asks every wantsToQuit handler; any false cancels, as in Unity.</summary>
         public static void Quit()
         {
@@ -95,8 +101,8 @@ namespace UnityEngine
         public static int height { get; private set; } = 720;
         public static bool fullScreen { get; set; }
 
-        /// <summary>The monitor's size; the host may set another one.</summary>
-        public static Resolution currentResolution { get; set; } = new Resolution { width = 1920, height = 1080 };
+        /// <summary>The monitor's size (a small one, so a larger window size can be seen refused); the host may set another.</summary>
+        public static Resolution currentResolution { get; set; } = new Resolution { width = 1600, height = 900 };
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {

@@ -290,6 +290,13 @@ namespace UnityEngine
             }
         }
 
+        static void MarkDestroyed(GameObject go)
+        {
+            go.destroyed = true;
+            go.components.ForEach(c => c.destroyed = true);
+            go.transform.children.ForEach(c => MarkDestroyed(c.gameObject));
+        }
+
         static void DestroyTree(GameObject go)
         {
             foreach (Component c in go.components.ToList())
@@ -467,10 +474,14 @@ namespace UnityEngine
 
         #endregion
 
-        /// <summary>Clears every object and pending message, for a fresh start (tests).</summary>
+        /// <summary>A fresh start of the player (tests): every object is gone, nothing is pending, quitting is undone.</summary>
         public static void Reset()
         {
+            roots.ForEach(MarkDestroyed);
             roots.Clear();
+            Application.Restart();
+            PlayerPrefs.Reload();
+            SceneManagement.SceneManager.LoadScene(null);
             destroyQueue.Clear();
             pendingStart.Clear();
             Exceptions.Clear();

@@ -47,7 +47,7 @@ namespace UnityEngine.SceneManagement
         /// <summary>Loads the scene asked for during this frame (called at the end of the frame).</summary>
         internal static void LoadPending()
         {
-            if (pending == null)
+            if (string.IsNullOrEmpty(pending))
             {
                 return;
             }

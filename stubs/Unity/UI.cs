@@ -193,7 +193,7 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>In an active group that may not switch off, the last toggle on stays on, as in Unity.</summary>
+        /// <summary>In an active group that may not switch off, the only toggle on stays on, as in Unity.</summary>
         public bool isOn
         {
             get => m_IsOn;
@@ -204,11 +204,12 @@ namespace UnityEngine.UI
                     return;
                 }
                 bool groupActive = m_Group != null && m_Group.isActiveAndEnabled && IsActive();
-                if (!value && groupActive && !m_Group.allowSwitchOff)
+                m_IsOn = value;
+                if (!value && groupActive && !m_Group.allowSwitchOff && !m_Group.AnyTogglesOn())
                 {
+                    m_IsOn = true;
                     return;
                 }
-                m_IsOn = value;
                 if (value && groupActive)
                 {
                     m_Group.NotifyToggleOn(this);
