@@ -137,13 +137,17 @@ public static class Player
 
     static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
 
-    /// <summary>An object by its path from a root, inactive ones included.</summary>
+    /// <summary>An object by its path from a root, inactive ones included; a part #n is the n-th child (0-based).</summary>
     public static GameObject Find(string path)
     {
         string[] parts = path.Split('/');
         foreach (GameObject root in Engine.Roots.Where(r => r.name == parts[0]))
         {
-            Transform t = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
+            Transform t = root.transform;
+            foreach (string part in parts.Skip(1))
+            {
+                t = t == null ? null : part.StartsWith("#") ? t.GetChild(int.Parse(part.Substring(1))) : t.Find(part);
+            }
             if (t != null)
             {
                 return t.gameObject;

@@ -99,7 +99,17 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
-        public static bool fullScreen { get; set; }
+        static bool full;
+
+        public static bool fullScreen
+        {
+            get => full;
+            set
+            {
+                full = value;
+                Debug.Log("[screen] " + (value ? "full screen" : "window " + width + "x" + height));
+            }
+        }
 
         /// <summary>The monitor's size (a small one, so a larger window size can be seen refused); the host may set another.</summary>
         public static Resolution currentResolution { get; set; } = new Resolution { width = 1600, height = 900 };
