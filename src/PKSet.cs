@@ -104,7 +104,7 @@ private void Init()
             UnityUISingleton<TipSingleton>.Instance.Show("提示", "请至少选择一个单元", "好的", null, true, true);
             return;
         }
-        if (Singleton<GameDataManager>.Instance.GetTeams() == null)
+        if (!studentsCtrl.HasSelectStudent())
         {
             UnityUISingleton<TipSingleton>.Instance.Show("提示", "请至少选择一名学生", "好的", null, true, true);
             return;

@@ -313,6 +313,8 @@ namespace new_Engine
 
         public override void OnCreateRoomFailed(short returnCode, string message)
         {
+            if (Callback != null)
+                Callback.OnCreateRoomFailed(returnCode, message);
         }
 
         public override void OnJoinedRoom()
