@@ -260,7 +260,8 @@ public static class Player
             switch (c)
             {
                 case Text text:
-                    states.Add("\"" + text.text + "\"");
+                    Color color = text.color;
+                    states.Add("\"" + text.text + "\"" + (color.r + color.g + color.b == 3 ? "" : " color #" + string.Concat(new[] { color.r, color.g, color.b }.Select(v => ((int)Math.Round(v * 255)).ToString("X2")))));
                     break;
                 case InputField field:
                     states.Add("input \"" + field.text + "\"" + (field.interactable ? "" : " locked"));
@@ -284,6 +285,10 @@ public static class Player
                     states.Add("picture " + raw.texture.width + "x" + raw.texture.height);
                     break;
             }
+        }
+        if (t.localScale != Vector3.one)
+        {
+            states.Add("scale " + t.localScale.x.ToString("0.##"));
         }
         Console.WriteLine(prefix + t.name + (states.Count > 0 ? "  " + string.Join("  ", states) : ""));
         foreach (Transform child in t)

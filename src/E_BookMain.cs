@@ -71,6 +71,13 @@ public class E_BookMain : BaseCallback
             leftBarCtrl.Init();
         }
 
+        if (rightBarCtrl == null)
+        {
+            rightBarCtrl = GameObject.Find("UICanvas/BookPageArea/RightBar").AddComponent<RightBarCtrl>();
+            rightBarCtrl.SetChangeSizeEvent(OnChangeSizeBtnClicked);
+            rightBarCtrl.Init();
+        }
+
         if (contentCtrl == null)
         {
             contentCtrl = GameObject.Find("Canvas/BookArea/BookPageArea").transform.Find("BookContentArea").gameObject.AddComponent<OtherContentCtrl>();

@@ -57,17 +57,17 @@ public class GameDataManagerTests
     [Fact]
     public void UnitsAreAddedOnceAndAnEmptiedBookIsDropped()
     {
-        data.AddOrRemoveBookUnit(BookType.TK, "A", "1", true);
-        data.AddOrRemoveBookUnit(BookType.TK, "A", "2", true);
-        data.AddOrRemoveBookUnit(BookType.TK, "A", "2", true);
-        Assert.Equal(new List<string> { "1", "2" }, data.GetUnitInSelectBook(BookType.TK, "A"));
-        Assert.True(data.ExitBookUnit(BookType.TK, "A", "2"));
-        Assert.False(data.ExitBookUnit(BookType.TKA, "A", "2"));
+        data.AddOrRemoveBookUnit(BookType.TK, "Z", "1", true);
+        data.AddOrRemoveBookUnit(BookType.TK, "Z", "2", true);
+        data.AddOrRemoveBookUnit(BookType.TK, "Z", "2", true);
+        Assert.Equal(new List<string> { "1", "2" }, data.GetUnitInSelectBook(BookType.TK, "Z"));
+        Assert.True(data.ExitBookUnit(BookType.TK, "Z", "2"));
+        Assert.False(data.ExitBookUnit(BookType.TKA, "Z", "2"));
 
-        data.AddOrRemoveBookUnit(BookType.TK, "A", "1", false);
-        data.AddOrRemoveBookUnit(BookType.TK, "A", "2", false);
-        Assert.Null(data.GetUnitInSelectBook(BookType.TK, "A"));
-        Assert.DoesNotContain(data.GetSelectBook(BookType.TK), b => b.name == "A");
+        data.AddOrRemoveBookUnit(BookType.TK, "Z", "1", false);
+        data.AddOrRemoveBookUnit(BookType.TK, "Z", "2", false);
+        Assert.Null(data.GetUnitInSelectBook(BookType.TK, "Z"));
+        Assert.DoesNotContain(data.GetSelectBook(BookType.TK), b => b.name == "Z");
     }
 
     [Fact]
