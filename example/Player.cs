@@ -286,6 +286,10 @@ public static class Player
                     break;
             }
         }
+        if (t.localPosition != Vector3.zero)
+        {
+            states.Add("at (" + t.localPosition.x.ToString("0.#") + ", " + t.localPosition.y.ToString("0.#") + ")");
+        }
         if (t.localScale != Vector3.one)
         {
             states.Add("scale " + t.localScale.x.ToString("0.##"));

@@ -103,7 +103,7 @@ namespace WELVEVIO
         {
             Select.GetComponent<Image>().sprite = icon;
             // Options are shown counting from 1, so index 0 displays as 1.
-            Select.GetComponentInChildren<Text>().text = (num+1).ToString();
+            Select.GetComponentInChildren<Text>(true).text = (num+1).ToString();
             SetSelect();
             // A later pick overwrites an earlier one, so the last pick within the window counts.
             IsRight = (num == Answer)?true:false;

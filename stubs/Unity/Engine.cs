@@ -420,15 +420,8 @@ namespace UnityEngine
         {
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
-            GameObject clone = CloneTree(source, map);
+            GameObject clone = Clone(source, map);
             clone.name = source.name + "(Clone)";
-            foreach (var pair in map.ToList())
-            {
-                if (pair.Key is Component from)
-                {
-                    Serialization.CopyFields(from, (Component)pair.Value, map);
-                }
-            }
             SetInScene(clone);
             if (parent != null)
             {
@@ -441,6 +434,20 @@ namespace UnityEngine
             }
             Activated(clone);
             return map[original];
+        }
+
+        /// <summary>A copy outside every scene, with serialized fields copied and inner references mapped.</summary>
+        internal static GameObject Clone(GameObject source, Dictionary<Object, Object> map)
+        {
+            GameObject clone = CloneTree(source, map);
+            foreach (var pair in map.ToList())
+            {
+                if (pair.Key is Component from)
+                {
+                    Serialization.CopyFields(from, (Component)pair.Value, map);
+                }
+            }
+            return clone;
         }
 
         static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
