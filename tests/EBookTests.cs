@@ -17,7 +17,7 @@ public class EBookTests
     const string Tabs = "UICanvas/BookPageArea/LeftBar/Tabs/";
 
     /// <summary>Logs in, opens the shelf and the reader on TK book A at the given unit (0-based option).</summary>
-    static void OpenBook(int unit, bool fresh = false)
+    public static void OpenBook(int unit, bool fresh = false)
     {
         if (fresh)
         {

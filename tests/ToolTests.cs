@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>J20-J25: the classroom tools in the reader, UI feedback, and the download helpers.</summary>
+[Collection("Scenes")]
+public class ToolTests
+{
+    const string Tools = "UICanvas/Tools/";
+
+    static void Run(float seconds)
+    {
+        for (float t = 0; t < seconds; t += 0.05f)
+        {
+            Engine.Step(0.05f);
+        }
+    }
+
+    static string Clock(string tool) => string.Join(":", new[] { "Hour", "Minute", "Second" }.Select(u => Play.Text(Tools + tool + "/Left/Up/" + u)));
+
+    static List<string> Sounds()
+    {
+        var sounds = new List<string>();
+        Debug.Logged += line => { if (line.StartsWith("[audio] play ")) sounds.Add(line.Substring(13)); };
+        return sounds;
+    }
+
+    [Fact]
+    public void CountdownEditsRunsAndStopsAtZero()
+    {
+        EBookTests.OpenBook(0);
+        const string c = Tools + "Countdown/";
+        Assert.Equal("00:03:00", Clock("Countdown"));
+        Play.Do("click " + c + "Left/Down/HourDown", "click " + c + "Left/Up/Minute");
+        Assert.Equal("00:04:00", Clock("Countdown"));
+        Play.Do("click " + c + "Right/Play", "click " + c + "Left/Up/Minute");
+        Run(1.02f);
+        Assert.Equal("00:03:59", Clock("Countdown"));
+        Play.Do("click " + c + "Right/Pause");
+        Run(2);
+        Assert.Equal("00:03:59", Clock("Countdown"));
+
+        Play.Do("click " + c + "Right/Reset");
+        Assert.Equal("00:03:00", Clock("Countdown"));
+        Play.Do("click " + c + "Left/Down/MinuteDown", "click " + c + "Left/Down/MinuteDown", "click " + c + "Left/Down/MinuteDown", "click " + c + "Left/Down/SecondDown", "click " + c + "Left/Up/Second");
+        Assert.Equal("00:00:01", Clock("Countdown"));
+        List<string> sounds = Sounds();
+        Play.Do("click " + c + "Right/Play");
+        Run(3);
+        Assert.Equal("00:00:00", Clock("Countdown"));
+        Assert.Equal(new[] { "click", "tick", "over" }, sounds);
+    }
+
+    [Fact]
+    public void StopwatchCountsUpPausesAndResets()
+    {
+        EBookTests.OpenBook(0);
+        Play.Do("click " + Tools + "Stopwatch/Right/Play");
+        Run(2.2f);
+        Assert.Equal("00:00:02", Clock("Stopwatch"));
+        Play.Do("click " + Tools + "Stopwatch/Right/Pause");
+        Run(2);
+        Assert.Equal("00:00:02", Clock("Stopwatch"));
+        Play.Do("click " + Tools + "Stopwatch/Right/Reset");
+        Assert.Equal("00:00:00", Clock("Stopwatch"));
+    }
+
+    [Fact]
+    public void ScoreBoardWrapsAtBothEnds()
+    {
+        EBookTests.OpenBook(0);
+        Func<string> score = () => Play.Text(Tools + "Scoring/score/ten/Text") + Play.Text(Tools + "Scoring/score/bit/Text");
+        Play.Do("click " + Tools + "Scoring/Minus");
+        Assert.Equal("00", score());
+        Enumerable.Range(0, 99).ToList().ForEach(i => Play.Do("click " + Tools + "Scoring/Add"));
+        Assert.Equal("99", score());
+        Play.Do("click " + Tools + "Scoring/Add");
+        Assert.Equal("00", score());
+        Play.Do("click " + Tools + "Scoring/Add", "click " + Tools + "Scoring/Reset");
+        Assert.Equal("00", score());
+    }
+
+    [Fact]
+    public void PanelDragsWithinBoundsAndZooms()
+    {
+        EBookTests.OpenBook(0);
+        Transform panel = Player.Find(Tools.TrimEnd('/')).transform;
+        Play.Do("drag UICanvas/Tools 100 50");
+        Assert.Equal(new Vector3(100, 50, 0), panel.localPosition);
+        Play.Do("drag UICanvas/Tools 2000 -2000");
+        Assert.Equal(new Vector3(615, -470, 0), panel.localPosition);
+
+        Input.touches = new[] { new Touch { position = new Vector2(0, 0) }, new Touch { position = new Vector2(50, 0) } };
+        Player.Frame();
+        Play.Do("drag UICanvas/Tools -100 0");
+        Input.touches = new Touch[0];
+        Assert.Equal(new Vector3(615, -470, 0), panel.localPosition);
+
+        Play.Do("scroll 0.2");
+        Assert.Equal(1.2f, panel.localScale.x, 3);
+        Play.Do("scroll 2");
+        Assert.Equal(1.2f, panel.localScale.x, 3);
+        Play.Do("pinch 100 150");
+        Assert.Equal(1.7f, panel.localScale.x, 3);
+    }
+
+    [Fact]
+    public void FeedbackHighlightsSlidesAndClicksUnlessMuted()
+    {
+        StartTests.LogIn(Play.Server);
+        Play.Do("click Canvas/GlobalSet/GlobalIcons");
+        Run(0.3f);
+        Assert.Equal(-120f, Player.Find("Canvas/GlobalSet/GlobalIcons").GetComponent<RectTransform>().anchoredPosition.x);
+        Play.Do("exit Canvas/GlobalSet/GlobalIcons");
+        Run(0.3f);
+        Assert.Equal(0f, Player.Find("Canvas/GlobalSet/GlobalIcons").GetComponent<RectTransform>().anchoredPosition.x);
+
+        List<string> sounds = Sounds();
+        Play.Do("click Canvas/First/Buttons/MeButton");
+        Run(0.1f);
+        Play.Do("click Canvas/MineInfo/MineInfo/Tabs/Resolution");
+        Assert.Equal(new[] { "click", "click", "click" }, sounds);
+        GlobalManager.Instance.IsMute = true;
+        Play.Do("click Canvas/MineInfo/MineInfo/Tabs/About", "click Canvas/First/Buttons/MeButton");
+        GlobalManager.Instance.IsMute = false;
+        Assert.Equal(3, sounds.Count);
+
+        WELVEVIO.GameRunData.SetResult(new List<WELVEVIO.ResultData> { new WELVEVIO.ResultData("Amy") });
+        SceneManager.LoadScene("ResultScene");
+        Run(0.1f);
+        Play.Do("enter Canvas/Cards/#1");
+        Assert.Equal(0.3f, Player.Find("Canvas/Cards/#1").GetComponent<Image>().color.a);
+        Play.Do("exit Canvas/Cards/#1");
+        Assert.Equal(0f, Player.Find("Canvas/Cards/#1").GetComponent<Image>().color.a);
+    }
+
+    [Fact]
+    public void DownloadHelpersFetchPostAndResume()
+    {
+        StandInServer server = Play.Server;
+        Play.Open("Login");
+        string url = "https://files.example/TKPC/book.ab";
+        byte[] book = new System.Net.Http.HttpClient().GetByteArrayAsync(server.Address + "/TKPC/book.ab").Result;
+        string dir = Path.Combine(Play.Data, "downloads");
+        Directory.CreateDirectory(dir);
+
+        var progress = new List<float>();
+        bool? done = null;
+        GlobalDown.Get.DownFile(url, Path.Combine(dir, "a.ab"), ok => done = ok, progress.Add);
+        Play.Until(() => done != null);
+        Assert.True(done.Value && progress.Count > 0);
+        Assert.Equal(book, File.ReadAllBytes(Path.Combine(dir, "a.ab")));
+
+        Slider slider = new GameObject("slider").AddComponent<Slider>();
+        Image image = new GameObject("image").AddComponent<Image>();
+        image.fillAmount = 0;
+        GlobalDown.Get.StartCoroutine(WebTools.DownLoadFile(url, Path.Combine(dir, "b.ab"), slider, ok => done = ok));
+        GlobalDown.Get.StartCoroutine(WebTools.DownLoadFile(url, Path.Combine(dir, "c.ab"), image, ok => done = ok));
+        Play.Until(() => File.Exists(Path.Combine(dir, "b.ab")) && File.Exists(Path.Combine(dir, "c.ab")));
+        WebTools.NowDownFile("https://files.example/TKPC/missing.ab", Path.Combine(dir, "d.ab"), ok => done = ok);
+        Assert.False(done.Value);
+
+        string text = null;
+        WebTools.LoadData("https://files.example/TKPC/VersionData.json", s => text = s);
+        Assert.Contains("\"book\"", text);
+        text = null;
+        GlobalDown.Get.StartCoroutine(WebTools.SendData("https://api.example/tk_api_ai.php?action=userLogin", new Dictionary<string, string> { { "account", "t01" } }, s => text = s));
+        Play.Until(() => text != null);
+        Assert.Equal(12, ToolFunManager.Instance.GetWebRequestIntValue(new[] { "errorinfo", "errorid" }, text));
+
+        string big = Path.Combine(dir, "big.ab");
+        File.WriteAllBytes(big, book.Take(book.Length / 2).ToArray());
+        bool resumed = false;
+        GlobalDown.Get.DownLoadBigFile(url, big, () => resumed = true);
+        Play.Until(() => resumed);
+        Assert.Equal(book, File.ReadAllBytes(big));
+
+        bool copied = false;
+        UnityWebRequestMgr.Instance.CopyFile(big, "file://" + Path.Combine(dir, "copy.ab"), uwr => copied = uwr.error == null);
+        Play.Until(() => copied);
+        Assert.Equal(book, File.ReadAllBytes(Path.Combine(dir, "copy.ab")));
+    }
+}
