@@ -14,6 +14,7 @@ using UnityEngine.UI;
 public sealed class StandInServer : IDisposable
 {
     readonly Process process;
+    readonly string files = Directory.CreateTempSubdirectory("teacher-app-server-").FullName;
 
     public string Address { get; }
 
@@ -23,6 +24,8 @@ public sealed class StandInServer : IDisposable
         info.ArgumentList.Add(Path.Combine(Play.Root, "stubs/Server/bin/Debug/net10.0/Server.dll"));
         info.ArgumentList.Add("--urls");
         info.ArgumentList.Add("http://127.0.0.1:0");
+        info.ArgumentList.Add("--out");
+        info.ArgumentList.Add(files);
         foreach (string option in options)
         {
             info.ArgumentList.Add(option);
@@ -52,6 +55,7 @@ public sealed class StandInServer : IDisposable
     {
         process.Kill();
         process.WaitForExit();
+        Directory.Delete(files, true);
     }
 }
 

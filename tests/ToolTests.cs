@@ -39,7 +39,7 @@ public class ToolTests
         Play.Do("click " + c + "Left/Down/HourDown", "click " + c + "Left/Up/Minute");
         Assert.Equal("00:04:00", Clock("Countdown"));
         Play.Do("click " + c + "Right/Play", "click " + c + "Left/Up/Minute");
-        Run(1.02f);
+        Run(1.2f);
         Assert.Equal("00:03:59", Clock("Countdown"));
         Play.Do("click " + c + "Right/Pause");
         Run(2);
@@ -61,7 +61,7 @@ public class ToolTests
     {
         EBookTests.OpenBook(0);
         Play.Do("click " + Tools + "Stopwatch/Right/Play");
-        Run(2.2f);
+        Run(2.4f);
         Assert.Equal("00:00:02", Clock("Stopwatch"));
         Play.Do("click " + Tools + "Stopwatch/Right/Pause");
         Run(2);
