@@ -48,15 +48,6 @@ public class GameTests
         return clients;
     }
 
-    /// <summary>Runs the frame loop for that much game time, in steps of dt.</summary>
-    static void Run(float seconds, float dt = 0.25f)
-    {
-        for (float t = 0; t < seconds; t += dt)
-        {
-            Engine.Step(dt);
-        }
-    }
-
     static OLSelectGameData Question(StudentClient client) => JsonUtility.FromJson<OLSelectGameData>((string)client.Received.Last(r => r.Method == "GetSelectData").Args[0]);
 
     [Fact]
@@ -92,21 +83,21 @@ public class GameTests
         Assert.Equal(question.CoverWord.word, Player.Find(Pick + "GameBar/Card" + question.CoverWord.id + "/Icon").GetComponent<Image>().sprite.name);
         students[0].Rpc("SetSelectResult", "s01", question.RightWord.id);
         students[1].Rpc("SetSelectResult", "s02", question.CoverWord.id);
-        Run(5.25f);
+        Play.Run(5.25f);
         Assert.Equal(100, OLGameManager.Get.GetResult("s01").Score);
         Assert.Equal(0, OLGameManager.Get.GetResult("s02").Score);
         Assert.True(Play.Shown(Pick + "Players/#1/NoOne") && Play.Shown(Pick + "Players/#1/Right"));
         Assert.True(Play.Shown(Pick + "Players/#2/Wrong"));
 
         students[1].Leave();
-        Run(0.25f);
+        Play.Run(0.25f);
         Assert.True(Play.Shown(Pick + "Players/#2/OffLine"));
         PhotonStudents.Join("s02", "S2").Rpc("EnterRoom", students[1].ActorNumber.ToString());
-        Run(0.25f);
+        Play.Run(0.25f);
         Assert.False(Play.Shown(Pick + "Players/#2/OffLine"));
         Assert.Equal(2, students[1].Received.Count(r => r.Method == "GetSelectData"));
 
-        Run(7 * 6.25f);
+        Play.Run(7 * 6.25f);
         Assert.Equal("ResultScene", SceneManager.GetActiveScene().name);
         Assert.Equal(new object[] { "100", "1" }, students[0].Received.Last().Args);
         Assert.Equal("OverGame", students[1].Received.Last().Method);
@@ -120,27 +111,27 @@ public class GameTests
         RecordManager.Get.num_Titel = 2;
         Play.Do("click " + Record + "BeginBtn");
         Assert.Equal("GetRecordWord", students[6].Received.Last().Method);
-        Run(1.5f);
+        Play.Run(1.5f);
         float start = Player.Find(Record + "Team_twelve/Lane0").transform.position.y;
         students[0].Rpc("SetRecordScore", students[0].ActorNumber.ToString(), "100");
-        Run(2);
+        Play.Run(2);
         float moved = Player.Find(Record + "Team_twelve/Lane0").transform.position.y;
         Assert.Equal(750f / 2, moved - start, 1);
 
-        Run(7.5f);
+        Play.Run(7.5f);
         Assert.Equal(1f, Player.Find(Record + "Planobj/Plan").GetComponent<Image>().fillAmount);
         Assert.Equal("RecordBoutOver", students[0].Received.Last().Method);
         students.Take(6).ToList().ForEach(s => s.Rpc("OverReady", s.ActorNumber.ToString()));
-        Run(3);
+        Play.Run(3);
         Assert.Equal("1/2", Play.Text(Record + "IconBar/Number"));
         students[6].Leave();
-        Run(2);
+        Play.Run(2);
         Assert.Equal("2/2", Play.Text(Record + "IconBar/Number"));
         Assert.Equal(100, OLGameManager.Get.GetResult("s01").Score);
 
-        Run(11);
+        Play.Run(11);
         students.Take(6).ToList().ForEach(s => s.Rpc("OverReady", s.ActorNumber.ToString()));
-        Run(2);
+        Play.Run(2);
         Assert.Equal("ResultScene", SceneManager.GetActiveScene().name);
     }
 

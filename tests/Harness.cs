@@ -124,6 +124,15 @@ public static class Play
     /// <summary>Stops the shared server (at the end of the scene tests).</summary>
     public static void Stop() => server?.Dispose();
 
+    /// <summary>Runs the frame loop for that much game time (not real time), in steps of dt.</summary>
+    public static void Run(float seconds, float dt = 0.25f)
+    {
+        for (float t = 0; t < seconds; t += dt)
+        {
+            Engine.Step(dt);
+        }
+    }
+
     public static void Do(params string[] commands) => Array.ForEach(commands, Player.Run);
 
     public static string Text(string path) => Player.Find(path).GetComponent<Text>().text;

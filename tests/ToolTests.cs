@@ -13,14 +13,6 @@ public class ToolTests
 {
     const string Tools = "UICanvas/Tools/";
 
-    static void Run(float seconds)
-    {
-        for (float t = 0; t < seconds; t += 0.05f)
-        {
-            Engine.Step(0.05f);
-        }
-    }
-
     static string Clock(string tool) => string.Join(":", new[] { "Hour", "Minute", "Second" }.Select(u => Play.Text(Tools + tool + "/Left/Up/" + u)));
 
     static List<string> Sounds()
@@ -39,10 +31,10 @@ public class ToolTests
         Play.Do("click " + c + "Left/Down/HourDown", "click " + c + "Left/Up/Minute");
         Assert.Equal("00:04:00", Clock("Countdown"));
         Play.Do("click " + c + "Right/Play", "click " + c + "Left/Up/Minute");
-        Run(1.2f);
+        Play.Run(1.2f, 0.05f);
         Assert.Equal("00:03:59", Clock("Countdown"));
         Play.Do("click " + c + "Right/Pause");
-        Run(2);
+        Play.Run(2, 0.05f);
         Assert.Equal("00:03:59", Clock("Countdown"));
 
         Play.Do("click " + c + "Right/Reset");
@@ -51,7 +43,7 @@ public class ToolTests
         Assert.Equal("00:00:01", Clock("Countdown"));
         List<string> sounds = Sounds();
         Play.Do("click " + c + "Right/Play");
-        Run(3);
+        Play.Run(3, 0.05f);
         Assert.Equal("00:00:00", Clock("Countdown"));
         Assert.Equal(new[] { "click", "tick", "over" }, sounds);
     }
@@ -61,10 +53,10 @@ public class ToolTests
     {
         EBookTests.OpenBook(0);
         Play.Do("click " + Tools + "Stopwatch/Right/Play");
-        Run(2.4f);
+        Play.Run(2.4f, 0.05f);
         Assert.Equal("00:00:02", Clock("Stopwatch"));
         Play.Do("click " + Tools + "Stopwatch/Right/Pause");
-        Run(2);
+        Play.Run(2, 0.05f);
         Assert.Equal("00:00:02", Clock("Stopwatch"));
         Play.Do("click " + Tools + "Stopwatch/Right/Reset");
         Assert.Equal("00:00:00", Clock("Stopwatch"));
@@ -114,15 +106,15 @@ public class ToolTests
     {
         StartTests.LogIn(Play.Server);
         Play.Do("click Canvas/GlobalSet/GlobalIcons");
-        Run(0.3f);
+        Play.Run(0.3f, 0.05f);
         Assert.Equal(-120f, Player.Find("Canvas/GlobalSet/GlobalIcons").GetComponent<RectTransform>().anchoredPosition.x);
         Play.Do("exit Canvas/GlobalSet/GlobalIcons");
-        Run(0.3f);
+        Play.Run(0.3f, 0.05f);
         Assert.Equal(0f, Player.Find("Canvas/GlobalSet/GlobalIcons").GetComponent<RectTransform>().anchoredPosition.x);
 
         List<string> sounds = Sounds();
         Play.Do("click Canvas/First/Buttons/MeButton");
-        Run(0.1f);
+        Play.Run(0.1f, 0.05f);
         Play.Do("click Canvas/MineInfo/MineInfo/Tabs/Resolution");
         Assert.Equal(new[] { "click", "click", "click" }, sounds);
         GlobalManager.Instance.IsMute = true;
@@ -132,7 +124,7 @@ public class ToolTests
 
         WELVEVIO.GameRunData.SetResult(new List<WELVEVIO.ResultData> { new WELVEVIO.ResultData("Amy") });
         SceneManager.LoadScene("ResultScene");
-        Run(0.1f);
+        Play.Run(0.1f, 0.05f);
         Play.Do("enter Canvas/Cards/#1");
         Assert.Equal(0.3f, Player.Find("Canvas/Cards/#1").GetComponent<Image>().color.a);
         Play.Do("exit Canvas/Cards/#1");
