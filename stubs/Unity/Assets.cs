@@ -166,8 +166,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool playOnAwake = true;
         public bool loop;
-        public bool mute;
-        public float volume = 1f;
         private float startTime = -1;
 
         public bool isPlaying => startTime >= 0 && clip != null && (loop || Time.time - startTime < clip.length);

@@ -12,7 +12,6 @@ namespace UnityEngine
 
         public virtual bool isDone => done;
         public virtual float progress => done ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
     }
 }
 

@@ -431,13 +431,6 @@ namespace UnityEngine.UI
     {
     }
 
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-    }
-
-    public class GridLayoutGroup : LayoutGroup
-    {
-    }
 
     public static class LayoutRebuilder
     {
