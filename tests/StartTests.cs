@@ -50,6 +50,7 @@ public class StartTests
         Assert.Equal("Ms Li", Play.Text(Me + "SelfInfo/AccountInfo/GameObject/name"));
         Assert.Equal("t01", Play.Text(Me + "SelfInfo/AccountInfo/GameObject/account"));
         Assert.Equal("课程卡到期时间：" + new DateTime(2021, 1, 1).ToLongDateString(), Play.Text(Me + "SelfInfo/CardTime"));
+        Assert.True(Play.Shown(Me + "SelfInfo/Exchange/InputField_ExchangeCode"));
         Play.Do("click " + Me + "SelfInfo/Exchange/InputField_ExchangeCode/ExchangeBtn");
         Assert.Equal("请输入正确的兑换码", Play.Tip());
         Play.Do("type " + Me + "SelfInfo/Exchange/InputField_ExchangeCode ABC123", "click " + Me + "SelfInfo/Exchange/InputField_ExchangeCode/ExchangeBtn");
