@@ -8,7 +8,8 @@ using Xunit;
 [Collection("Scenes")]
 public class LoginTests
 {
-    static void LogIn(string account, string password)
+    /// <summary>Types the account and password into the Login form and clicks login.</summary>
+    public static void LogIn(string account, string password)
     {
         Play.Do("type Canvas/BG/account " + account, "type Canvas/BG/password " + password, "click Canvas/BG/loginButton");
     }

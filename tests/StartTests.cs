@@ -17,7 +17,7 @@ public class StartTests
     {
         server.Use();
         Play.Open("Login");
-        Play.Do("type Canvas/BG/account t01", "type Canvas/BG/password " + password, "click Canvas/BG/loginButton");
+        LoginTests.LogIn("t01", password);
         Play.Until(() => SceneManager.GetActiveScene().name == "Start" && GameObject.Find("GlobalSet") != null);
     }
 
