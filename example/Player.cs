@@ -34,6 +34,9 @@ public static class Player
             input.CompleteAdding();
         }) { IsBackground = true }.Start();
         SceneManager.LoadScene("Login");
+        // The scene loads at the end of the first frame and its Start runs in the second.
+        Frame();
+        Frame();
         Wait(0.5f);
         while (!Application.HasQuit)
         {

@@ -16,7 +16,7 @@ public class E_BooksStart : BaseCallback
         Transform shelf = GameObject.Find("Canvas/Shelf").transform;
         bookDropdown = shelf.Find("BookDropdown").GetComponent<Dropdown>();
         unitDropdown = shelf.Find("UnitDropdown").GetComponent<Dropdown>();
-        // The type buttons are named "tk", "tka" and "dictionary".
+        // The type buttons are named by type; the shelf offers "tk", the type the reader lays out.
         foreach (Button typeButton in shelf.Find("Types").GetComponentsInChildren<Button>())
         {
             typeButton.onClick.AddListener(() => OnTypeClicked(typeButton.name));

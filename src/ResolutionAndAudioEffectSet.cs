@@ -106,8 +106,6 @@ public class ResolutionAndAudioEffectSet : MonoBehaviour
         // here, which updates the label and hides the list.
         resoluteItem.GetComponent<Toggle>().isOn = resolutionIndex == index;
 
-        Singleton<DataManager>.Instance.resolutionIndex = index;
-
         // Only width is compared. Sizes wider than the current monitor stay listed but cannot be
         // picked.
         if ( Screen.currentResolution.width<Singleton<DataManager>.Instance.resolutions[index].x)

@@ -54,6 +54,7 @@ public class EBookTests
         Assert.Equal(2020, File.GetLastWriteTimeUtc(reading).Year);
         Play.Do("click UICanvas/UnifiedPanelSingleton/Top/BackButton");
         Play.Until(() => SceneManager.GetActiveScene().name == "E_BooksStart" && GameObject.Find("Canvas/UnifiedPanelSingleton") != null);
+        Assert.Equal(new[] { "tk" }, Player.Find("Canvas/Shelf/Types").GetComponentsInChildren<UnityEngine.UI.Button>().Select(b => b.name));
         Play.Do("click Canvas/UnifiedPanelSingleton/Top/BackButton");
         Play.Until(() => SceneManager.GetActiveScene().name == "Start");
     }
@@ -143,17 +144,25 @@ public class EBookTests
         Assert.True(Player.Find(Content + "SongView").GetComponent<VideoPlayer>().isPlaying);
         Assert.EndsWith("e_booksongs/tk_a_u1.mp4", Player.Find(Content + "SongView").GetComponent<VideoPlayer>().url);
 
-        Play.Do("click " + Tabs + "word");
+        var played = new List<string>();
+        Debug.Logged += line => { if (line.StartsWith("[audio] play ")) played.Add(line.Substring(13)); };
+        Play.Do("click " + Tabs + "word", "click " + Content + "WordView/Scroll View/Viewport/Content/#0");
+        Assert.Equal("apple", played.Last());
         Assert.Equal("apple", Play.Text(Content + "WordView/Scroll View/Viewport/Content/#0/Text"));
         Assert.Equal("apple", Player.Find(Content + "WordView/Scroll View/Viewport/Content/#0/Image").GetComponent<UnityEngine.UI.Image>().sprite.name);
 
-        Play.Do("click " + Tabs + "sentence", "click " + Content + "SentenceView/Sentences/Scroll View/Viewport/Sentences/tk_a_1_s2");
+        string list = Content + "SentenceView/Sentences/Scroll View/Viewport/Sentences/";
+        Play.Do("click " + Tabs + "sentence");
+        Assert.False(Player.Find(list + "tk_a_1_s2").GetComponent<UnityEngine.UI.Image>().enabled);
+        Play.Do("click " + list + "tk_a_1_s2");
         string detail = Content + "SentenceView/SentencesLeft/Scroll View/Viewport/Sentences/tk_a_1_s2";
         Assert.True(Play.Shown(detail));
         Player.Frame();
         Assert.Equal(ToolFunManager.Instance.HexToColor("3366FF"), Player.Find(detail + "/SentenceText").GetComponent<UnityEngine.UI.Text>().color);
         Play.Do("click " + detail + "/Close/Close");
-        Assert.False(Play.Shown(Content + "SentenceView/Sentences/Scroll View/Viewport/Sentences/tk_a_1_s2/Index/Image"));
+        Assert.False(Play.Shown(list + "tk_a_1_s2/Index/Image"));
+        Play.Do("click " + list + "tk_a_1_s3");
+        Assert.Equal(ToolFunManager.Instance.HexToColor("3366FF"), Player.Find(detail.Replace("s2", "s3") + "/SentenceText").GetComponent<UnityEngine.UI.Text>().color);
 
         Play.Do("click " + Tabs + "Book");
         Assert.False(Play.Shown(Content.TrimEnd('/')));

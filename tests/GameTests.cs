@@ -109,10 +109,10 @@ public class GameTests
         List<StudentClient> students = StartGame("Record", 7);
         Assert.True(Play.Shown(Record + "Team_twelve/Lane6") && !Play.Shown(Record + "Team_six"));
         RecordManager.Get.num_Titel = 2;
+        float start = Player.Find(Record + "Team_twelve/Lane0").transform.position.y;
         Play.Do("click " + Record + "BeginBtn");
         Assert.Equal("GetRecordWord", students[6].Received.Last().Method);
         Play.Run(1.5f);
-        float start = Player.Find(Record + "Team_twelve/Lane0").transform.position.y;
         students[0].Rpc("SetRecordScore", students[0].ActorNumber.ToString(), "100");
         Play.Run(2);
         float moved = Player.Find(Record + "Team_twelve/Lane0").transform.position.y;

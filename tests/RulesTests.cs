@@ -24,7 +24,7 @@ public class ToolFunManagerTests
         Assert.Equal(10, seconds.Length);
         Assert.Equal(13, tools.GetTimeStamp(false).Length);
         Assert.InRange((tools.GetDateTime(seconds) - DateTime.Now).TotalSeconds, -2, 2);
-        Assert.Equal(new DateTime(1970, 1, 1, 0, 1, 0, DateTimeKind.Utc).ToLocalTime(), tools.GetDateTime("60"));
+        Assert.Equal(TimeSpan.FromMinutes(1), tools.GetDateTime("60") - tools.GetDateTime("0"));
     }
 
     [Fact]

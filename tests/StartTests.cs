@@ -49,7 +49,8 @@ public class StartTests
         Assert.NotNull(Player.Find(Me + "SelfInfo/AccountInfo/Head/BG/Mask/Image").GetComponent<RawImage>().texture);
         Assert.Equal("Ms Li", Play.Text(Me + "SelfInfo/AccountInfo/GameObject/name"));
         Assert.Equal("t01", Play.Text(Me + "SelfInfo/AccountInfo/GameObject/account"));
-        Assert.Equal("课程卡到期时间：" + new DateTime(2021, 1, 1).ToLongDateString(), Play.Text(Me + "SelfInfo/CardTime"));
+        Assert.Equal(ToolFunManager.Instance.HexToColor("BF7E3B"), Player.Find(Me + "Tabs/About/Text").GetComponent<Text>().color);
+        Assert.Equal("课程卡到期时间：" + ToolFunManager.Instance.GetDateTime("1609459200").ToLongDateString(), Play.Text(Me + "SelfInfo/CardTime"));
         Assert.True(Play.Shown(Me + "SelfInfo/Exchange/InputField_ExchangeCode"));
         Play.Do("click " + Me + "SelfInfo/Exchange/InputField_ExchangeCode/ExchangeBtn");
         Assert.Equal("请输入正确的兑换码", Play.Tip());
@@ -69,7 +70,7 @@ public class StartTests
             LogIn(server);
             OpenPage("SelfInfo");
             Assert.False(Play.Shown(Me + "SelfInfo/Exchange/InputField_ExchangeCode"));
-            Assert.Contains("2100", Play.Text(Me + "SelfInfo/CardTime"));
+            Assert.EndsWith(ToolFunManager.Instance.GetDateTime("4102444800").ToLongDateString(), Play.Text(Me + "SelfInfo/CardTime"));
         }
     }
 
@@ -134,6 +135,9 @@ public class StartTests
         string list = Me + "Resolution/ResolutionList/Viewport/Content/";
         Assert.False(Player.Find(list + "#2").GetComponent<Toggle>().interactable);
         Assert.False(Player.Find(Me + "Resolution/Resolution/ResolutionButton").GetComponent<Button>().interactable);
+        var loginSize = (Screen.width, Screen.height, false);
+        Play.Do("click Canvas/GlobalSet/GlobalIcons/_FullScreen");
+        Assert.Equal(loginSize, (Screen.width, Screen.height, Screen.fullScreen));
 
         Play.Do("click " + Me + "Resolution/FullScreen/Toggle", "click " + Me + "Resolution/Resolution/ResolutionButton", "click " + list + "#1");
         Assert.Equal("1600*900", Play.Text(Me + "Resolution/Resolution/ResolutionButton/Label"));

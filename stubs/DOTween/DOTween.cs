@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening): Sequence (Append, AppendCallback, SetLoops, OnPause, Play, Pause) and
+// Stand-in for DOTween (DG.Tweening): Sequence (Append, AppendCallback, SetLoops, OnPause), its Play and Pause, and
 // the tween shortcuts the scripts call; tweens advance with the engine's frame loop and reach their end values.
 using System;
 using System.Collections.Generic;
@@ -93,24 +93,22 @@ namespace DG.Tweening
             return this;
         }
 
-        public Sequence Play()
+        internal void Resume()
         {
             playing = true;
             if (!DOTween.active.Contains(this))
             {
                 DOTween.active.Add(this);
             }
-            return this;
         }
 
-        public Sequence Pause()
+        internal void Stop()
         {
             if (playing)
             {
                 playing = false;
                 onPause?.Invoke();
             }
-            return this;
         }
 
         internal override bool Advance(float dt)
@@ -173,6 +171,22 @@ namespace DG.Tweening
                     active.Remove(t);
                 }
             }
+        }
+    }
+
+    /// <summary>Play and Pause do nothing on a null tween, as DOTween's do.</summary>
+    public static class TweenExtensions
+    {
+        public static Sequence Play(this Sequence t)
+        {
+            t?.Resume();
+            return t;
+        }
+
+        public static Sequence Pause(this Sequence t)
+        {
+            t?.Stop();
+            return t;
         }
     }
 
