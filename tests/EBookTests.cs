@@ -144,8 +144,7 @@ public class EBookTests
         Assert.True(Player.Find(Content + "SongView").GetComponent<VideoPlayer>().isPlaying);
         Assert.EndsWith("e_booksongs/tk_a_u1.mp4", Player.Find(Content + "SongView").GetComponent<VideoPlayer>().url);
 
-        var played = new List<string>();
-        Debug.Logged += line => { if (line.StartsWith("[audio] play ")) played.Add(line.Substring(13)); };
+        List<string> played = ToolTests.Sounds();
         Play.Do("click " + Tabs + "word", "click " + Content + "WordView/Scroll View/Viewport/Content/#0");
         Assert.Equal("apple", played.Last());
         Assert.Equal("apple", Play.Text(Content + "WordView/Scroll View/Viewport/Content/#0/Text"));

@@ -15,7 +15,7 @@ public class ToolTests
 
     static string Clock(string tool) => string.Join(":", new[] { "Hour", "Minute", "Second" }.Select(u => Play.Text(Tools + tool + "/Left/Up/" + u)));
 
-    static List<string> Sounds()
+    internal static List<string> Sounds()
     {
         var sounds = new List<string>();
         Debug.Logged += line => { if (line.StartsWith("[audio] play ")) sounds.Add(line.Substring(13)); };
