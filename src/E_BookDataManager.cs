@@ -116,6 +116,12 @@ public class E_BookDataManager : Singleton<E_BookDataManager>
             else
             {
                 Debug.Log(uwr.error);
+                // Without the online list the saved one stands in, so bundles already downloaded
+                // count as up to date.
+                if (onlineVersionData == null && File.Exists(savePath))
+                {
+                    onlineVersionData = localVersionData;
+                }
             }
             dele?.Invoke();
         });
@@ -157,7 +163,7 @@ public class E_BookDataManager : Singleton<E_BookDataManager>
         VersionDataObj versionObj = localVersionData.versions.Find(book => book.name == ebookName.ToLower());
         string _localVersion = versionObj?.version;
         //版本号不一样 || json文件发生异常
-        if (versionObj == null || int.Parse(_localVersion.Replace(".", "")) < int.Parse(_version.Replace(".", "")) || !File.Exists(Path.Combine(URLManager.Instance.E_BookPath, GetE_BookABName() + "_ebook.ab")))
+        if (versionObj == null || IsLowerVersion(_localVersion, _version) || !File.Exists(Path.Combine(URLManager.Instance.E_BookPath, GetE_BookABName() + "_ebook.ab")))
         {
             //需要下载
             r = true;
@@ -175,12 +181,29 @@ public class E_BookDataManager : Singleton<E_BookDataManager>
         bool r = false;
         string _version = onlineVersionData.versions.Find(book => book.name == ebookName.ToLower()).version;
         VersionDataObj versionObj = localVersionData.versions.Find(book => book.name == ebookName.ToLower());
-        if (versionObj == null || int.Parse(versionObj.version.Replace(".", "")) < int.Parse(_version.Replace(".", "")) || !File.Exists(Path.Combine(URLManager.Instance.E_BookPagesPath, ebookName.ToLower() + ".ab")))
+        if (versionObj == null || IsLowerVersion(versionObj.version, _version) || !File.Exists(Path.Combine(URLManager.Instance.E_BookPagesPath, ebookName.ToLower() + ".ab")))
         {
             //需要下载
             r = true;
         }
         return r;
+    }
+
+    /// <summary>
+    /// True when version a is below b, comparing the dot-separated parts as numbers, so "1.10"
+    /// is above "1.9".
+    /// </summary>
+    static bool IsLowerVersion(string a, string b)
+    {
+        string[] x = a.Split('.'), y = b.Split('.');
+        for (int i = 0; i < x.Length && i < y.Length; i++)
+        {
+            if (int.Parse(x[i]) != int.Parse(y[i]))
+            {
+                return int.Parse(x[i]) < int.Parse(y[i]);
+            }
+        }
+        return x.Length < y.Length;
     }
     #endregion
 
@@ -194,7 +217,10 @@ public class E_BookDataManager : Singleton<E_BookDataManager>
         Debug.Log("下载地址："+url);
         GlobalDown.Get.DownFile(url, savePath, (bool b) =>
         {
-            SaveNewVersionJson(abname);
+            if (b)
+            {
+                SaveNewVersionJson(abname);
+            }
             overDele?.Invoke();
         }, progress =>
          {
@@ -215,7 +241,10 @@ public class E_BookDataManager : Singleton<E_BookDataManager>
         Debug.Log("下载地址：" + url);
         GlobalDown.Get.DownFile(url, savePath, (bool b) =>
         {
-            SaveNewVersionJson(abname);
+            if (b)
+            {
+                SaveNewVersionJson(abname);
+            }
             overDele?.Invoke();
         }, (float progress)=> {
             progressDele?.Invoke(progress);

@@ -53,9 +53,12 @@ public class E_BookMain : BaseCallback
 
     public void Init()
     {
-        // Emptied first because OtherContentCtrl.Init registers the song, word and sentence
-        // drawing areas into it again.
-        Area.drawingContentsDic.Clear();
+        // Emptied on the first Init of a book screen only, because OtherContentCtrl.Init and the
+        // pages register their drawing areas into it once, and a repeated Init keeps them.
+        if (contentCtrl == null)
+        {
+            Area.drawingContentsDic.Clear();
+        }
 
         //加载数据
         Singleton<E_BookDataManager>.Instance.UnloadAB();

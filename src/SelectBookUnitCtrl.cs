@@ -137,6 +137,7 @@ public class SelectBookUnitCtrl:MonoBehaviour
     void OnBookDropdownValueChanged(int value)
     {
         Debug.Log("value: "+value);
+        bookIndex = value;
 
         if (value <= bookList[BookType.TK].Count - 1)//TK
         {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Photon.Pun;
+using TeldaVel.DrawingAndColoring.Logic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Video;
@@ -69,14 +70,36 @@ public class EBookTests
         Assert.True(data.IsNeedDownLoadEBookAB());
         File.Move(reading + ".moved", reading);
         string versions = Path.Combine(URLManager.Instance.E_BookPath, "E_BookVersionData.json");
-        File.WriteAllText(versions, File.ReadAllText(versions).Replace("\"1.0\"", "\"0.9\""));
+        File.WriteAllText(versions, File.ReadAllText(versions).Replace("\"1.0\"", "\"0.10\""));
         var started = new E_BookDataManager { bookType = BookType.TK, bookName = "A" };
         bool fetched = false;
         started.GetEBookVersion(() => fetched = true);
         Play.Until(() => fetched);
         Assert.True(started.IsNeedDownLoadEBookAB());
         Assert.True(started.IsNeedDownLoadEBookPagesAB());
-        File.WriteAllText(versions, File.ReadAllText(versions).Replace("\"0.9\"", "\"1.0\""));
+
+        // Without the server the version fetch and the download fail: the saved versions stand, the older one stays due.
+        new StandInServer().Dispose();
+        var offline = new E_BookDataManager { bookType = BookType.TK, bookName = "A" };
+        bool over = fetched = false;
+        offline.GetEBookVersion(() => fetched = true);
+        started.DownLoadE_BookAB(null, () => over = true);
+        Play.Until(() => fetched && over);
+        Play.Server.Use();
+        Assert.False(offline.IsNeedDownLoadEBookAB());
+        Assert.True(started.IsNeedDownLoadEBookAB());
+        File.WriteAllText(versions, File.ReadAllText(versions).Replace("\"0.10\"", "\"1.0\""));
+    }
+
+    [Fact]
+    public void ReaderAndBookDataLoadAgain()
+    {
+        OpenBook(0);
+        AssetbundleManager.LoadBooksData(new List<TaskData> { new TaskData("TK English", "A", "1") { abName = "tk_missing" } });
+        E_BookMain.Instance.Init();
+        Assert.True(new[] { E_BookMain.Instance.CurrentPage, 11, 12, 13 }.All(Area.drawingContentsDic.ContainsKey));
+        AssetbundleManager.LoadBooksData(new List<TaskData> { new TaskData("TK English", "A", "1") });
+        Assert.NotNull(AssetbundleManager.GetAb("apple"));
     }
 
     [Fact]

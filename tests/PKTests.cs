@@ -108,6 +108,8 @@ public class PKTests
         Player.Frame();
         Assert.Equal(2, Player.Find(Board + "Practice/BG/Scroll View/Viewport/Content").transform.childCount);
         Assert.Null(GameDataManager.Instance.GetSelectBook(BookType.TKA).FirstOrDefault());
+        Play.Do("click " + Board + "Practice/BG/AddButton");
+        Assert.Equal(1, Player.Find(Units + "BookDropdown").GetComponent<Dropdown>().value);
     }
 
     [Fact]

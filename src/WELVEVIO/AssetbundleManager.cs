@@ -204,7 +204,7 @@ namespace WELVEVIO
             {
                 foreach (KeyValuePair<string, AssetBundle> item in _allAb)
                 {
-                    item.Value.Unload(false);
+                    if (item.Value != null) item.Value.Unload(false);
                 }
                 _allAb.Clear();
             }
