@@ -87,7 +87,7 @@ public class Countdown : MonoBehaviour
 
     private void PauseTimer()
     {
-        isPlay = true;
+        isPlay = false;
         playBtn.gameObject.SetActive(true);
         pauseBtn.gameObject.SetActive(false);
         StopAllCoroutines();
@@ -175,12 +175,14 @@ public class Countdown : MonoBehaviour
 
             yield return new WaitForSeconds(0.1f);
             timer--;
-            // On reaching zero isPlay is cleared, so the loop ends after this refresh and the end
-            // sound plays once.
+            // On reaching zero isPlay is cleared and Play shown again, so the loop ends after this
+            // refresh and the end sound plays once.
             if (timer <= 0)
             {
                 isPlay = false;
                 timer = 0;
+                playBtn.gameObject.SetActive(true);
+                pauseBtn.gameObject.SetActive(false);
                 if (!Singleton<GlobalManager>.Instance.IsMute)
                 {
                     UnitySingleton<AudioSourceSingleton>.Instance.PlaySound(overClip, null, null);

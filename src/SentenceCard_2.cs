@@ -94,6 +94,12 @@ public class SentenceCard_2 : MonoBehaviour,IPointerEnterHandler, IPointerExitHa
         sequence.Pause();
     }
 
+    private void OnDestroy()
+    {
+        // The looping tween would otherwise stay with the tween engine after the card is gone.
+        sequence.Kill();
+    }
+
     public void OnPointerClick(PointerEventData eventData)
     {
         _palyEvent?.Invoke(sentence_id); ;

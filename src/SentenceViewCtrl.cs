@@ -112,7 +112,11 @@ public class SentenceViewCtrl : MonoBehaviour
         sc.SetPlayEvent(SentenceClickedEvent);
         sc.SetHideEvent((value) =>
         {
-            sentenceCardDic[value].SetState(false);
+            // A card destroyed by a later Init may report an id that is gone.
+            if (sentenceCardDic.ContainsKey(value))
+            {
+                sentenceCardDic[value].SetState(false);
+            }
         });
         if (sentenceObjs_2 == null)
         {
@@ -132,10 +136,16 @@ public class SentenceViewCtrl : MonoBehaviour
         UnitySingleton<AudioSourceSingleton>.Instance.PlaySound(Singleton<E_BookDataManager>.Instance.GetSentenceAudioClip(id),() =>
         {
             // These callbacks read sentenceID when they fire, so they act on the most recently
-            // chosen sentence.
-            sentenceCardDic_2[sentenceID].PlaySentence();
+            // chosen sentence, if a later Init has not removed it.
+            if (sentenceCardDic_2.ContainsKey(sentenceID))
+            {
+                sentenceCardDic_2[sentenceID].PlaySentence();
+            }
         },()=> {
-            sentenceCardDic_2[sentenceID].PauseSentence();
+            if (sentenceCardDic_2.ContainsKey(sentenceID))
+            {
+                sentenceCardDic_2[sentenceID].PauseSentence();
+            }
         });
     }
     private void OnDisable()

@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening): Sequence (Append, AppendCallback, SetLoops, OnPause), its Play and Pause, and
+// Stand-in for DOTween (DG.Tweening): Sequence (Append, AppendCallback, SetLoops, OnPause), its Play, Pause and Kill, and
 // the tween shortcuts the scripts call; tweens advance with the engine's frame loop and reach their end values.
 using System;
 using System.Collections.Generic;
@@ -174,9 +174,14 @@ namespace DG.Tweening
         }
     }
 
-    /// <summary>Play and Pause do nothing on a null tween, as DOTween's do.</summary>
+    /// <summary>Play, Pause and Kill do nothing on a null tween, as DOTween's do.</summary>
     public static class TweenExtensions
     {
+        public static void Kill(this Tween t)
+        {
+            DOTween.active.Remove(t);
+        }
+
         public static Sequence Play(this Sequence t)
         {
             t?.Resume();
