@@ -91,7 +91,8 @@ public class AudioSourceSingleton : UnitySingleton<AudioSourceSingleton>
 
     IEnumerator _corPlaySounds;
     /// <summary>
-    /// Runs the previous single clip's stop callback but takes no callback of its own.
+    /// Runs the previous single clip's stop callback and clears it, so its StopPlay timer does not
+    /// run it again; takes no callback of its own.
     /// </summary>
     public void PlaySounds(List<AudioClip> clips)
     {
@@ -100,6 +101,7 @@ public class AudioSourceSingleton : UnitySingleton<AudioSourceSingleton>
             StopCoroutine(_corPlaySounds);
         }
         StopPlayAction?.Invoke();
+        StopPlayAction = null;
         _corPlaySounds = CorPlaySounds(clips);
         StartCoroutine(_corPlaySounds);
     }

@@ -75,12 +75,12 @@ public class Drag_panel : MonoBehaviour, IPointerDownHandler, IDragHandler, IEnd
                 // The other axis keeps its value.
                 if (!isVertical)
                 {
-                    posX = originalLocalPointerPosition.x + offsetToOriginal.x;
+                    posX = originalPanelLocalPosition.x + offsetToOriginal.x;
                 }
 
                 if (!isHorizontal)
                 {
-                    posY = originalLocalPointerPosition.y + offsetToOriginal.y;
+                    posY = originalPanelLocalPosition.y + offsetToOriginal.y;
                 }
 
                 panelRectTransform.localPosition = new Vector3(posX, posY, posZ);

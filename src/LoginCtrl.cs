@@ -101,9 +101,9 @@ public class LoginCtrl : BaseCallback
                 //desc更新描述
                 ToolFunManager.Instance.GetWebRequestStringValue(new string[2] { "data", "desc" }, uwr.downloadHandler.text);
 
-                int _curVersion = int.Parse(_verion.Replace(".", ""));
-                int _latest = int.Parse(_latestVersion.Replace(".", ""));
-                int _lowest = int.Parse(_lowestVersion.Replace(".", ""));
+                Version _curVersion = new Version(_verion);
+                Version _latest = new Version(_latestVersion);
+                Version _lowest = new Version(_lowestVersion);
 
                 if (_curVersion < _lowest)
                 {
@@ -295,12 +295,17 @@ public class LoginCtrl : BaseCallback
                         Debug.Log("账号验证为【学生】，不允许登录");
                         UnityUISingleton<TipSingleton>.Instance.Show("提示", "当前为【学生】账号，不允许登录", "好的", null, true, true);
                     }
+                    else
+                    {
+                        UnityUISingleton<TipSingleton>.Instance.Show("提示", "登录失败，未知账号类型", "好的", null, true, true);
+                    }
                 }
                 else
                 {
                     if (errorIdCode == 12)
                     {
                         Debug.Log("登录失败，安全验证没通过");
+                        UnityUISingleton<TipSingleton>.Instance.Show("提示", "登录失败，安全验证没通过", "好的", null, false, true);
                     }
                     else if (errorIdCode == 21)
                     {
@@ -316,6 +321,10 @@ public class LoginCtrl : BaseCallback
                         {
 
                         }, false, true);
+                    }
+                    else
+                    {
+                        UnityUISingleton<TipSingleton>.Instance.Show("提示", "登录失败，错误码：" + errorIdCode, "好的", null, false, true);
                     }
                 }
             }

@@ -200,8 +200,7 @@ public class MyUIEvent : MonoBehaviour, IPointerEnterHandler, IPointerClickHandl
     //重置UI
     public void ResetUI()
     {
-        // isReset is cleared only in the moveX callback; without moveX it stays true and ShowUI
-        // returns early from then on.
+        // isReset is cleared when a reset tween ends, so ShowUI works again afterwards.
         isReset = true;
         if (moveX == true)
         {
@@ -217,11 +216,11 @@ public class MyUIEvent : MonoBehaviour, IPointerEnterHandler, IPointerClickHandl
         }
         if (moveY == true)
         {
-            DOTween.Sequence().Append(GetComponent<RectTransform>().DOAnchorPosY(defaultPositon.y, 0.2f));
+            DOTween.Sequence().Append(GetComponent<RectTransform>().DOAnchorPosY(defaultPositon.y, 0.2f)).AppendCallback(() => isReset = false);
         }
         if (changeScale == true)
         {
-            DOTween.Sequence().Append(GetComponent<RectTransform>().DOScale(defaultScale, 0.2f));
+            DOTween.Sequence().Append(GetComponent<RectTransform>().DOScale(defaultScale, 0.2f)).AppendCallback(() => isReset = false);
         }
 
     }

@@ -197,10 +197,10 @@ public class ToolFunManager : Singleton<ToolFunManager>
     public string GetJsonString(string id)
     {
         // Reads the whole file. The file must exist.
-        StreamReader sr = new StreamReader(id);
-        string jsonStr = sr.ReadToEnd();
-        sr.Close();
-        return jsonStr;
+        using (StreamReader sr = new StreamReader(id))
+        {
+            return sr.ReadToEnd();
+        }
     }
     
     /// <summary>
@@ -219,10 +219,10 @@ public class ToolFunManager : Singleton<ToolFunManager>
             file.Delete();
         }
 
-        Stream stream = file.Create();
-        stream.Write(bytes, 0, bytes.Length);
-        stream.Close();
-        stream.Dispose();
+        using (Stream stream = file.Create())
+        {
+            stream.Write(bytes, 0, bytes.Length);
+        }
         action?.Invoke();
     }
 }

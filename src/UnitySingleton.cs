@@ -39,7 +39,7 @@ public class UnitySingleton<T> : MonoBehaviour where T : Component
         // Runs before the duplicate check. A later copy destroys its whole GameObject, including
         // any other components on it.
         DontDestroyOnLoad(this.gameObject);
-        if (_instance == null)
+        if (_instance == null || _instance == this)
         {
             _instance = this as T;
         }

@@ -18,11 +18,10 @@ public class WebTools : MonoBehaviour {
             Debug.Log("删除旧文件："+path);
             File.Delete(path);
         }
-        Stream stream = fileinfo.Create();
-        stream.Write(bytes, 0, bytes.Length);
-        stream.Close();
+        using (Stream stream = fileinfo.Create()) {
+            stream.Write(bytes, 0, bytes.Length);
+        }
         Debug.Log("保存文件：" + path);
-        stream.Dispose();
 
         action?.Invoke();
     }
@@ -174,10 +173,12 @@ public class WebTools : MonoBehaviour {
         yield return send.SendWebRequest();
         if (!string.IsNullOrEmpty(send.error)) {
             Debug.LogError(send.error);
+            send.Dispose();
             yield break;
         }
 
         long romoteLength = long.Parse(send.GetResponseHeader("Content-Length"));
+        send.Dispose();
 
         //创建保存目录
         string dirPath = Path.GetDirectoryName(path);
@@ -202,22 +203,24 @@ public class WebTools : MonoBehaviour {
                 //告诉服务器请求数据下标区间
                 down.SetRequestHeader("Range", "bytes=" + nowLength + "-" + romoteLength);
                 down.SendWebRequest();
-                //检查错误
-                if (!string.IsNullOrEmpty(down.error)) {
-                    Debug.LogError(down.error);
-                    yield break;
-                }
                 long responseLength = 0;
                 while (!down.isDone) {
                     yield return null;
                     byte[] data = down.downloadHandler.data;
-                    if (data != null) {
+                    if (data != null && down.responseCode < 400) {
                         long length = data.Length - responseLength;
                         fs.Write(data, (int)responseLength, (int)length);
                         responseLength += length;
                         nowLength += length;
                     }
                 }
+                //检查错误
+                if (!string.IsNullOrEmpty(down.error)) {
+                    Debug.LogError(down.error);
+                    down.Dispose();
+                    yield break;
+                }
+                down.Dispose();
                 Debug.Log("当前已下载完成" + ShowLength(fs.Length));
                 fs.Dispose();
 

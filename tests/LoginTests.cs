@@ -22,6 +22,15 @@ public class LoginTests
         Assert.Equal("正在检查版本号...", Play.Tip());
         Play.Until(() => Play.Tip() == null);
         Assert.False(GlobalManager.Instance.IsNewVersion);
+
+        // 1.0.0 is above 0.9.10: the parts compare as numbers, not as joined digits.
+        using (new StandInServer("--lowestVersion", "0.9.10", "--latestVersion", "0.9.10"))
+        {
+            Play.Open("Login");
+            Play.Until(() => Play.Tip() == null);
+            Assert.False(GlobalManager.Instance.IsNewVersion);
+        }
+        Play.Server.Use();
     }
 
     [Theory]

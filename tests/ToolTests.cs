@@ -2,7 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -20,6 +26,15 @@ public class ToolTests
         var sounds = new List<string>();
         Debug.Logged += line => { if (line.StartsWith("[audio] play ")) sounds.Add(line.Substring(13)); };
         return sounds;
+    }
+
+    /// <summary>Sets a private serialized field, as the Inspector would.</summary>
+    static void Set(object target, string field, object value) => target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+
+    /// <summary>Reads the sound singleton in its Awake, before the singleton's own Awake has run.</summary>
+    class EarlyReader : MonoBehaviour
+    {
+        void Awake() => UnitySingleton<AudioSourceSingleton>.Instance.GetType();
     }
 
     [Fact]
@@ -93,6 +108,14 @@ public class ToolTests
         Input.touches = new Touch[0];
         Assert.Equal(new Vector3(615, -470, 0), panel.localPosition);
 
+        // With isHorizontal only x moves, by the pointer's offset from the press.
+        Player.Frame();
+        Drag_panel drag = panel.GetComponent<Drag_panel>();
+        Set(drag, "isHorizontal", true);
+        drag.OnPointerDown(new PointerEventData { position = (Vector2)panel.position + new Vector2(30, 20) });
+        drag.OnDrag(new PointerEventData { position = (Vector2)panel.position + new Vector2(-70, 60) });
+        Assert.Equal(new Vector3(515, -470, 0), panel.localPosition);
+
         Play.Do("scroll 0.2");
         Assert.Equal(1.2f, panel.localScale.x, 3);
         Play.Do("scroll 2");
@@ -112,6 +135,18 @@ public class ToolTests
         Play.Run(0.3f, 0.05f);
         Assert.Equal(0f, Player.Find("Canvas/GlobalSet/GlobalIcons").GetComponent<RectTransform>().anchoredPosition.x);
 
+        // A panel sliding on y alone shows again after a reset.
+        MyUIEvent icons = Player.Find("Canvas/GlobalSet/GlobalIcons").GetComponent<MyUIEvent>();
+        Set(icons, "moveX", false);
+        Set(icons, "moveY", true);
+        Set(icons, "targetPosition", new Vector2(0, 50));
+        foreach (string command in new[] { "click", "exit", "click" })
+        {
+            Play.Do(command + " Canvas/GlobalSet/GlobalIcons");
+            Play.Run(0.3f, 0.05f);
+        }
+        Assert.Equal(50f, icons.GetComponent<RectTransform>().anchoredPosition.y);
+
         List<string> sounds = Sounds();
         Play.Do("click Canvas/First/Buttons/MeButton");
         Play.Run(0.1f, 0.05f);
@@ -129,6 +164,57 @@ public class ToolTests
         Assert.Equal(0.3f, Player.Find("Canvas/Cards/#1").GetComponent<Image>().color.a);
         Play.Do("exit Canvas/Cards/#1");
         Assert.Equal(0f, Player.Find("Canvas/Cards/#1").GetComponent<Image>().color.a);
+    }
+
+    [Fact]
+    public void SoundSingletonAwakesAfterAnEarlyReadAndEndsEachStopOnce()
+    {
+        Play.Open("Login");
+        var holder = new GameObject("holder");
+        holder.SetActive(false);
+        holder.AddComponent<EarlyReader>();
+        AudioSourceSingleton sound = holder.AddComponent<AudioSourceSingleton>();
+        holder.SetActive(true);
+        Player.Frame();
+        Assert.True(sound != null && UnitySingleton<AudioSourceSingleton>.Instance == sound);
+
+        int stops = 0;
+        AudioClip click = Resources.Load<AudioClip>("Audios/click");
+        sound.PlaySound(click, null, () => stops++);
+        sound.PlaySounds(new List<AudioClip> { click, click });
+        Play.Run(1, 0.05f);
+        Assert.Equal(1, stops);
+    }
+
+    [Fact]
+    public void BigFileDownloadKeepsAnErrorOutOfTheFile()
+    {
+        Play.Open("Login");
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        Task.Run(() =>
+        {
+            while (true)
+            {
+                using TcpClient client = listener.AcceptTcpClient();
+                var reader = new StreamReader(client.GetStream());
+                bool head = reader.ReadLine().StartsWith("HEAD");
+                while (reader.ReadLine() != "")
+                {
+                }
+                string reply = head ? "200 OK\r\nContent-Length: 10\r\nConnection: close\r\n\r\n" : "500 Internal Server Error\r\nContent-Length: 5\r\nConnection: close\r\n\r\nerror";
+                client.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 " + reply));
+            }
+        });
+        string file = Path.Combine(Play.Data, "downloads", "broken.ab");
+        bool done = false;
+        string error = null;
+        Debug.Logged += line => { if (line.StartsWith("[error] HTTP")) error = line; };
+        GlobalDown.Get.StartCoroutine(WebTools.DownLoadBigFile("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/big.ab", file, () => done = true, true));
+        Play.Until(() => done || error != null);
+        listener.Stop();
+        Assert.False(done);
+        Assert.Equal(0, new FileInfo(file).Length);
     }
 
     [Fact]

@@ -296,7 +296,7 @@ namespace WELVEVIO
             if (tasks.Count>0)
             {
                 TaskData task = tasks.Last();
-                string url = Path.Combine(Constants.DownPath, task.abName + ".ab");
+                string url = Constants.DownPath + "/" + task.abName + ".ab";
                 Debug.Log("url: " + url);
                 string loadPath = Path.Combine(Constants.TKBookPath, task.abName + ".ab");
 
@@ -356,7 +356,7 @@ namespace WELVEVIO
 
         private static string VerName = "VersionData.json";
         private static string path_LocalVer = Path.Combine(Constants.SavePath, VerName);
-        private static string path_SeverVer = Path.Combine(Constants.DownPath, VerName);
+        private static string path_SeverVer = Constants.DownPath + "/" + VerName;
         private static VerSionData Data_Local;
         private static VerSionData Data_Sever;
 

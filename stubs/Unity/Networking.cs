@@ -219,6 +219,7 @@ namespace UnityEngine.Networking
         }
 
         public string error => transfer != null && transfer.task.IsCompleted ? transfer.error : null;
+        public long responseCode => transfer?.responseCode ?? 0;
         public float downloadProgress => transfer?.Progress ?? 0f;
 
         public string GetResponseHeader(string name) => transfer != null && transfer.headers.TryGetValue(name, out string v) ? v : null;
