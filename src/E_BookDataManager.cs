@@ -157,7 +157,7 @@ public class E_BookDataManager : Singleton<E_BookDataManager>
         VersionDataObj versionObj = localVersionData.versions.Find(book => book.name == ebookName.ToLower());
         string _localVersion = versionObj?.version;
         //版本号不一样 || json文件发生异常
-        if (versionObj == null || int.Parse(_localVersion.Replace(".", "")) < int.Parse(_version.Replace(".", "")) || !File.Exists(Path.Combine(URLManager.Instance.E_BookPath, GetE_BookABName() + "_ebook.ab")))
+        if (versionObj == null || new System.Version(_localVersion) < new System.Version(_version) || !File.Exists(Path.Combine(URLManager.Instance.E_BookPath, GetE_BookABName() + "_ebook.ab")))
         {
             //需要下载
             r = true;
@@ -175,7 +175,7 @@ public class E_BookDataManager : Singleton<E_BookDataManager>
         bool r = false;
         string _version = onlineVersionData.versions.Find(book => book.name == ebookName.ToLower()).version;
         VersionDataObj versionObj = localVersionData.versions.Find(book => book.name == ebookName.ToLower());
-        if (versionObj == null || int.Parse(versionObj.version.Replace(".", "")) < int.Parse(_version.Replace(".", "")) || !File.Exists(Path.Combine(URLManager.Instance.E_BookPagesPath, ebookName.ToLower() + ".ab")))
+        if (versionObj == null || new System.Version(versionObj.version) < new System.Version(_version) || !File.Exists(Path.Combine(URLManager.Instance.E_BookPagesPath, ebookName.ToLower() + ".ab")))
         {
             //需要下载
             r = true;
