@@ -163,7 +163,7 @@ public class E_BookDataManager : Singleton<E_BookDataManager>
         VersionDataObj versionObj = localVersionData.versions.Find(book => book.name == ebookName.ToLower());
         string _localVersion = versionObj?.version;
         //版本号不一样 || json文件发生异常
-        if (versionObj == null || IsLowerVersion(_localVersion, _version) || !File.Exists(Path.Combine(URLManager.Instance.E_BookPath, GetE_BookABName() + "_ebook.ab")))
+        if (versionObj == null || new System.Version(_localVersion) < new System.Version(_version) || !File.Exists(Path.Combine(URLManager.Instance.E_BookPath, GetE_BookABName() + "_ebook.ab")))
         {
             //需要下载
             r = true;
@@ -181,29 +181,12 @@ public class E_BookDataManager : Singleton<E_BookDataManager>
         bool r = false;
         string _version = onlineVersionData.versions.Find(book => book.name == ebookName.ToLower()).version;
         VersionDataObj versionObj = localVersionData.versions.Find(book => book.name == ebookName.ToLower());
-        if (versionObj == null || IsLowerVersion(versionObj.version, _version) || !File.Exists(Path.Combine(URLManager.Instance.E_BookPagesPath, ebookName.ToLower() + ".ab")))
+        if (versionObj == null || new System.Version(versionObj.version) < new System.Version(_version) || !File.Exists(Path.Combine(URLManager.Instance.E_BookPagesPath, ebookName.ToLower() + ".ab")))
         {
             //需要下载
             r = true;
         }
         return r;
-    }
-
-    /// <summary>
-    /// True when version a is below b, comparing the dot-separated parts as numbers, so "1.10"
-    /// is above "1.9".
-    /// </summary>
-    static bool IsLowerVersion(string a, string b)
-    {
-        string[] x = a.Split('.'), y = b.Split('.');
-        for (int i = 0; i < x.Length && i < y.Length; i++)
-        {
-            if (int.Parse(x[i]) != int.Parse(y[i]))
-            {
-                return int.Parse(x[i]) < int.Parse(y[i]);
-            }
-        }
-        return x.Length < y.Length;
     }
     #endregion
 
