@@ -20,11 +20,13 @@ public class HeadCtrl : MonoBehaviour
     }
 
 	/// <summary>
-	/// rawImage and nameText are never assigned in this class, so they must be set before this
-	/// runs.
+	/// rawImage and nameText are looked up on the head, which must contain "NameText" and
+	/// "HeadBg/Head/RawImage" children.
 	/// </summary>
 	private void SetUI()
     {
+		nameText = transform.Find("NameText").GetComponent<Text>();
+		rawImage = transform.Find("HeadBg/Head/RawImage").GetComponent<RawImage>();
 		nameText.text = classmateObj.username;
 		UnityWebRequestMgr.Instance.GetTexture(classmateObj.avatar, (float progress) => { },
 			new DelGetTextureCallback((string error, Texture2D texture2D) =>

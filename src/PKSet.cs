@@ -125,7 +125,7 @@ private void Init()
     /// 设置游戏学生名单
     /// </summary>
     /// <returns></returns>
-    private string SetGameStudents()
+    private string[] SetGameStudents()
     {
         List<string> students = new List<string>();
         Dictionary<int, List<string>> teamDic = Singleton<GameDataManager>.Instance.GetTeams();
@@ -140,8 +140,7 @@ private void Init()
             }
         }
         GameRunData.SetStudents(students);
-        // Joined with "_", so EnterGame's Split breaks apart any account that itself contains "_".
-        return string.Join("_", students);
+        return students.ToArray();
     }
 
     /// <summary>
@@ -149,7 +148,7 @@ private void Init()
     /// </summary>
     private void EnterGame()
     {
-        new_Engine.PhotonEngine.Instance.TeacherCreateGameRoom(roomName, GameRunData.PlayerCount, SetGameStudents().Split('_'), Singleton<GameDataManager>.Instance.GetTeams());
+        new_Engine.PhotonEngine.Instance.TeacherCreateGameRoom(roomName, GameRunData.PlayerCount, SetGameStudents(), Singleton<GameDataManager>.Instance.GetTeams());
     }
     #region PUNCallBacks
     public override void OnDisconnected(DisconnectCause cause)
@@ -208,6 +207,11 @@ private void Init()
     {
         base.OnCreateRoomFailed(returnCode, message);
         Debug.Log("pkset/OnCreateRoomFailed");
+        // The game room could not be made (e.g. its name is taken): the teacher is told and goes
+        // back into the class room.
+        UnityUISingleton<TipSingleton>.Instance.Show("提示", "创建游戏房间失败：" + message, "好的", null, true, true);
+        IsNext = false;
+        studentsCtrl?.EnterClass();
     }
     public override void OnLeftRoom()
     {

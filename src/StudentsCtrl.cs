@@ -69,9 +69,8 @@ public class StudentsCtrl : MonoBehaviour
             }
             classDropdown.AddOptions(classNames);
 
-            // Read right after AddOptions, so this is normally the first class rather than the
-            // saved ClassIndex applied below.
-            classObj = Singleton<DataManager>.Instance.LoginData.data.classes[classDropdown.value];
+            // The saved ClassIndex, which the dropdown is set to below.
+            classObj = Singleton<DataManager>.Instance.LoginData.data.classes[Singleton<DataManager>.Instance.ClassIndex];
             Debug.Log(classObj==null?"班级为空":"班级不为空");
 
             // If not in the lobby, only JoinLobby runs here; entering the class room has to follow
@@ -100,8 +99,7 @@ public class StudentsCtrl : MonoBehaviour
                     RefreshStudents();
                 }
             }
-            // Applied after the room logic; if it differs from the current value, OnChangeClass
-            // runs.
+            // Applied after the room logic; it equals ClassIndex, so OnChangeClass changes nothing.
             classDropdown.value = Singleton<DataManager>.Instance.ClassIndex;
         }
         else

@@ -104,6 +104,30 @@ public class GameTests
     }
 
     [Fact]
+    public void AStudentWhoComesInMidRoundIsAskedAndScored()
+    {
+        OpenGameList(2);
+        Play.Do("click Canvas/Scroll View/Viewport/Content/PictureChoice");
+        Play.Until(() => SceneManager.GetActiveScene().name == "OLGame" && OLGame.Instance != null);
+        Player.Frame();
+        StudentClient amy = PhotonStudents.Join("s01", "Amy");
+        amy.Rpc("EnterRoom", amy.ActorNumber.ToString());
+        Player.Frame();
+        Play.Do("click " + Pick + "BeginBtn");
+        for (int round = 1; round < 8 && Question(amy).RightWord.id == 0; round++)
+        {
+            Play.Run(6.25f);
+        }
+        StudentClient ben = PhotonStudents.Join("s02", "Ben");
+        ben.Player.CustomProperties["avatar"] = "https://assets.example/avatars/none.png";
+        ben.Rpc("EnterRoom", ben.ActorNumber.ToString());
+        Play.Run(0.25f);
+        ben.Rpc("SetSelectResult", "s02", Question(ben).RightWord.id);
+        Play.Run(5.25f);
+        Assert.Equal(100, OLGameManager.Get.GetResult("s02").Score);
+    }
+
+    [Fact]
     public void RecordGameMovesMarkersAndWaitsForEveryOnlineStudent()
     {
         List<StudentClient> students = StartGame("Record", 7);
@@ -121,14 +145,19 @@ public class GameTests
         Play.Run(7.5f);
         Assert.Equal(1f, Player.Find(Record + "Planobj/Plan").GetComponent<Image>().fillAmount);
         Assert.Equal("RecordBoutOver", students[0].Received.Last().Method);
-        students.Take(6).ToList().ForEach(s => s.Rpc("OverReady", s.ActorNumber.ToString()));
+        students.Take(5).ToList().ForEach(s => s.Rpc("OverReady", s.ActorNumber.ToString()));
         Play.Run(3);
         Assert.Equal("1/2", Play.Text(Record + "IconBar/Number"));
         students[6].Leave();
         Play.Run(2);
+        Assert.Equal("1/2", Play.Text(Record + "IconBar/Number"));
+        students[5].Rpc("OverReady", students[5].ActorNumber.ToString());
+        Play.Run(2);
         Assert.Equal("2/2", Play.Text(Record + "IconBar/Number"));
         Assert.Equal(100, OLGameManager.Get.GetResult("s01").Score);
 
+        students[5].Leave();
+        PhotonStudents.Join("s06", "S6").Rpc("EnterRoom", students[5].ActorNumber.ToString());
         Play.Run(11);
         students.Take(6).ToList().ForEach(s => s.Rpc("OverReady", s.ActorNumber.ToString()));
         Play.Run(2);
@@ -141,9 +170,24 @@ public class GameTests
         StartTests.LogIn(Play.Server);
         GameRunData.CreatRoomData();
         GameRunData.SetData(0, new List<TaskData> { new TaskData("TK English", "A", "1") });
-        var dealt = Enumerable.Range(0, 5).Select(i => GameRunData.GetRandomWord()).ToList();
-        Assert.Equal(new[] { "apple", "ball", "cat", "dog", "egg" }, dealt.OrderBy(w => w));
-        Assert.Contains(GameRunData.GetRandomWord(), dealt);
+        var dealt = Enumerable.Range(0, 45).Select(i => GameRunData.GetRandomWord()).ToList();
+        Assert.Equal(new[] { "apple", "ball", "cat", "dog", "egg" }, dealt.Take(5).OrderBy(w => w));
+        for (int i = 5; i < 45; i += 4)
+        {
+            Assert.Equal(4, dealt.Skip(i).Take(4).Distinct().Count());
+        }
+    }
+
+    [Fact]
+    public void ThePodiumShowsTheHeadsOfTheFirstThree()
+    {
+        StartTests.LogIn(Play.Server);
+        var heads = Enumerable.Range(0, 3).Select(i => new Texture2D(1, 1)).ToList();
+        GameRunData.SetResult(heads.Select((head, i) => new ResultData("P" + i, head)).ToList());
+        SceneManager.LoadScene("ResultScene");
+        Player.Frame();
+        Player.Frame();
+        Assert.Same(heads[2], Player.Find("Canvas/Podium/Third/Head/Image").GetComponent<RawImage>().texture);
     }
 
     [Fact]

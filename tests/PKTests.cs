@@ -76,6 +76,23 @@ public class PKTests
         Play.Until(() => PhotonNetwork.InRoom && PhotonNetwork.CurrentRoom.Name == "t01_Ms Li_Class 2" && Player.Find(Students.TrimEnd('/')).transform.childCount == 3);
         Assert.Equal(0, GameDataManager.Instance.GetStudentCountInGame());
         Assert.Equal(1, DataManager.Instance.ClassIndex);
+
+        Play.Do("click Canvas/UnifiedPanelSingleton/Top/BackButton");
+        Play.Until(() => SceneManager.GetActiveScene().name == "Start");
+        Play.Do("click Canvas/First/Buttons/pkButton");
+        Play.Until(() => SceneManager.GetActiveScene().name == "PKSet" && PhotonNetwork.InRoom);
+        Assert.Equal("t01_Ms Li_Class 2", PhotonNetwork.CurrentRoom.Name);
+        Assert.Equal("Class 2", Play.Text(Board + "ClassDropdown/Label"));
+    }
+
+    [Fact]
+    public void HeadShowsTheClassmatesNameAndAvatar()
+    {
+        StartTests.LogIn(Play.Server);
+        var head = Object.Instantiate(Resources.Load<GameObject>("OtherPrefabs/HeadPrefab")).AddComponent<HeadCtrl>();
+        head.SetInfo(new LoginData.ClassmateObj { account = "s01", username = "Amy", avatar = "https://assets.example/avatars/s01.png" });
+        Assert.Equal("Amy", head.transform.Find("NameText").GetComponent<Text>().text);
+        Play.Until(() => head.transform.Find("HeadBg/Head/RawImage").GetComponent<RawImage>().texture != null);
     }
 
     [Fact]
@@ -123,6 +140,23 @@ public class PKTests
         Play.Do("click " + Students + "#0", "click " + Students + "#0", "click " + Board + "NextStep");
         Assert.Equal("请至少选择一名学生", Play.Tip());
         Assert.Equal("PKSet", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void ATakenGameRoomNameIsToldAndTheClassRoomEnteredAgain()
+    {
+        EnterPK();
+        Play.Do("click " + Students + "#0");
+        AddUnits(0, 0);
+        Play.Do("click " + Board + "NextStep");
+        Play.Until(() => SceneManager.GetActiveScene().name == "SelectGame" && PhotonNetwork.InRoom);
+        PhotonStudents.Join("s01", "Amy");
+        Play.Do("click Canvas/UnifiedPanelSingleton/Top/BackButton");
+        Play.Until(() => SceneManager.GetActiveScene().name == "PKSet" && PhotonNetwork.InRoom && Player.Find(Students.TrimEnd('/')).transform.childCount > 0);
+        Play.Do("click " + Board + "NextStep");
+        Play.Tip("创建游戏房间失败");
+        Play.Until(() => PhotonNetwork.InRoom);
+        Assert.Equal("t01_Ms Li_Class 1", PhotonNetwork.CurrentRoom.Name);
     }
 
     [Fact]

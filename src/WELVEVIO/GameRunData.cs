@@ -72,9 +72,8 @@ namespace WELVEVIO
               });
         }
         /// <summary>
-        /// When the avatar is not cached the download is only started here, so the indexer throws
-        /// unless the callback has already completed; callers must request early or handle the
-        /// failure.
+        /// When the avatar is not cached it is downloaded here; if the download fails, null is
+        /// returned.
         /// </summary>
         public static Texture2D GetHead(Player player)
         {
@@ -85,7 +84,7 @@ namespace WELVEVIO
             else
             {
                 SetHead(player);
-                return Heads[player.UserId];
+                return Heads.ContainsKey(player.UserId) ? Heads[player.UserId] : null;
             }
         }
 
@@ -99,9 +98,9 @@ namespace WELVEVIO
         }
 
         /// <summary>
-        /// Deals without repeats. With one word or fewer left, the used words are recycled and the
-        /// first pool entry is taken, so the last remaining word goes out next. With both lists
-        /// empty this throws.
+        /// Deals without repeats. With one word or fewer left, the used words are moved back to the
+        /// pool and the first pool entry is taken, so the last remaining word goes out next. With
+        /// both lists empty this throws.
         /// </summary>
         public static string GetRandomWord()
         {
@@ -109,6 +108,7 @@ namespace WELVEVIO
             if (_allWords.Count <= 1)
             {
                 _allWords.AddRange(UseList);
+                UseList.Clear();
                 word = _allWords[0];
             }
             else

@@ -205,9 +205,8 @@ namespace WELVEVIO
                 RemoveOff(player);
                 _allPlayer[player.UserId].OnOline();
             }
-            // Counts every registered player, offline ones included, so this overrides the
-            // decrement done in PlayerLeftRoom.
-            num_players = _allPlayer.Count;
+            // Counts the registered players who are online, so offline ones are not waited for.
+            num_players = _allPlayer.Keys.Count(id => !OffHasPlayer(GetPlayer(id)));
             NumShow.text = num_players.ToString();
             // While the host waits for bout-over reports, a joining player counts as already
             // reported, so they cannot stall the round.
@@ -235,10 +234,14 @@ namespace WELVEVIO
                 }
                 if (!IsReady)
                 {
-                    // The leaver is removed and then re-counted through SetBoutReady, which
-                    // re-checks the finish condition against the lowered num_players.
+                    // The leaver's report no longer counts; the finish condition is re-checked
+                    // against the lowered num_players.
                     _BoutOverList.Remove(player);
-                    SetBoutReady(player);
+                    if (_BoutOverList.Count >= num_players)
+                    {
+                        IsReady = true;
+                        _BoutOverList.Clear();
+                    }
                 }
             }
         }

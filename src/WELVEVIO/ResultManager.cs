@@ -46,11 +46,13 @@ namespace WELVEVIO
             }
             else
             {
-                // Here the icons are not set, so the podium keeps whatever textures it already
-                // holds.
                 for (int i = 0; i < 3; i++)
                 {
                     Podium.GetChild(i).GetChild(1).GetComponent<Text>().text = AllDatas[i].Name;
+                    if (AllDatas[i].Icon != null)
+                    {
+                        Podium.GetChild(i).GetChild(0).GetChild(0).GetComponent<RawImage>().texture = AllDatas[i].Icon;
+                    }
                     Podium.GetChild(i).gameObject.SetActive(true);
                 }
             }

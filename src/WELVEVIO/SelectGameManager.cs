@@ -95,10 +95,11 @@ namespace WELVEVIO
             {
                 BeginBtn.SetActive(true);
             }
-            // Someone joining mid-game is sent the current question at once.
+            // Someone joining mid-game is sent the current question at once and given its answer.
             if (IsBegin)
             {
                 RequestSelectData(player.UserId);
+                item.SetQue(NowData.RightWord.id);
             }
         }
 
