@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using WELVEVIO;
 using Xunit;
 
-/// <summary>J1 version check and J2 login, through the Login scene against the stand-in server.</summary>
+/// <summary>The version check and the login, through the Login scene against the stand-in server.</summary>
 [Collection("Scenes")]
 public class LoginTests
 {

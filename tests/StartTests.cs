@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J3-J9: the Start scene's home, personal page and settings, as the teacher uses them.</summary>
+/// <summary>The Start scene's home, personal page and settings, as the teacher uses them.</summary>
 [Collection("Scenes")]
 public class StartTests
 {

@@ -13,7 +13,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J20-J25: the classroom tools in the reader, UI feedback, and the download helpers.</summary>
+/// <summary>The classroom tools in the reader, UI feedback, and the download helpers.</summary>
 [Collection("Scenes")]
 public class ToolTests
 {
