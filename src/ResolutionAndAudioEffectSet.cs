@@ -74,10 +74,9 @@ public class ResolutionAndAudioEffectSet : MonoBehaviour
     {
         foreach (Vector2 resolutionItemInfo in Singleton<DataManager>.Instance.resolutions)
         {
-            Vector2 newReslutionItemInfo= resolutionItemInfo;
             // IndexOf returns the first match, so duplicate sizes in the list map to the earlier
             // index.
-            CreateResolutionItem(newReslutionItemInfo.x+"*"+newReslutionItemInfo.y,Singleton<DataManager>.Instance.resolutions.IndexOf(newReslutionItemInfo));
+            CreateResolutionItem(resolutionItemInfo.x+"*"+resolutionItemInfo.y,Singleton<DataManager>.Instance.resolutions.IndexOf(resolutionItemInfo));
         }
     }
 

@@ -40,10 +40,9 @@ public class ToolFunManager : Singleton<ToolFunManager>
     {
         // Hashes the UTF-8 bytes. Each of the 16 hash bytes becomes two lowercase hex digits, so
         // byte 0x0A gives "0a" and the result has 32 characters.
-        string cl = str;
         StringBuilder pwd = new StringBuilder();
         MD5 md5 = MD5.Create();
-        byte[] s = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(cl));
+        byte[] s = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(str));
         for (int i = 0; i < s.Length; i++)
         {
             pwd.Append(s[i].ToString("x2"));
@@ -82,9 +81,6 @@ public class ToolFunManager : Singleton<ToolFunManager>
         // action runs only after the second frame end.
         LayoutRebuilder.ForceRebuildLayoutImmediate(rect);
         yield return new WaitForEndOfFrame();
-        var scale = rect.localScale;
-        var width = rect.rect.width;
-        var height = rect.rect.height;
         LayoutRebuilder.ForceRebuildLayoutImmediate(rect);
         yield return new WaitForEndOfFrame();
         action?.Invoke();
@@ -146,9 +142,9 @@ public class ToolFunManager : Singleton<ToolFunManager>
         var g = byte.Parse(hex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
         var b = byte.Parse(hex.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
 
-        float R = (float) r / 255f;
-        float G = (float) g / 255f;
-        float B = (float) b / 255f;
+        float R = r / 255f;
+        float G = g / 255f;
+        float B = b / 255f;
 
         return new Color(R, G, B);
     }
