@@ -269,9 +269,9 @@ public class LoginCtrl : BaseCallback
 
         string passWord = ToolFunManager.Instance.UserMd5(password);
 
-        WWWForm wf2 = UnityWebRequestMgr.Instance.GetForm(new string[5] { "safekey", "timestamp", "account", "password", "deviceid" }, new string[5] { safeKey, timeStamp, account, passWord, SystemInfo.deviceUniqueIdentifier });
+        WWWForm form = UnityWebRequestMgr.Instance.GetForm(new string[5] { "safekey", "timestamp", "account", "password", "deviceid" }, new string[5] { safeKey, timeStamp, account, passWord, SystemInfo.deviceUniqueIdentifier });
 
-        UnityWebRequestMgr.Instance.Post(URLManager.Instance.accountLoginURL, wf2, (UnityWebRequest uwr) =>
+        UnityWebRequestMgr.Instance.Post(URLManager.Instance.accountLoginURL, form, (UnityWebRequest uwr) =>
         {
             if (string.IsNullOrEmpty(uwr.error))
             {
