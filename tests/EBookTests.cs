@@ -9,7 +9,7 @@ using UnityEngine.Video;
 using WELVEVIO;
 using Xunit;
 
-/// <summary>J10-J14: the shelf, loading, the reader, its content tabs and PK from the book.</summary>
+/// <summary>The shelf, loading, the reader, its content tabs and PK from the book.</summary>
 [Collection("Scenes")]
 public class EBookTests
 {
