@@ -5,11 +5,11 @@ public class Loading :BaseCallback
 {
     Text text;
     Slider slider;
-    bool b2 = false,b3=false;
+    bool eBookDone = false,pagesDone=false;
     protected override void Awake()
     {
-        b2 = false;
-        b3 = false;
+        eBookDone = false;
+        pagesDone = false;
         Transform root = GameObject.Find("Canvas").transform;
         text = root.Find("Text").GetComponent<Text>();
         slider = root.Find("Slider").GetComponent<Slider>();
@@ -29,11 +29,11 @@ public class Loading :BaseCallback
     {
         
 
-        if (b2 && b3)
+        if (eBookDone && pagesDone)
         {
             text.text = "准备进入...";
             GetComponent<AsyncLoadScene>()?.LoadScene();
-            b2 = b3 = false;
+            eBookDone = pagesDone = false;
         }
     }
 
@@ -49,7 +49,7 @@ public class Loading :BaseCallback
             }, () =>
             {
                 text.text = "课本点读资源(1)更新完成";
-                b2 = true;
+                eBookDone = true;
                 //课本点读资源2
                 DownLoadE_BookPagesAssets();
             });
@@ -57,7 +57,7 @@ public class Loading :BaseCallback
         else
         {
             text.text = "课本点读资源(1)不需要更新...";
-            b2 = true;
+            eBookDone = true;
             //课本点读资源2
             DownLoadE_BookPagesAssets();
         }
@@ -79,13 +79,13 @@ public class Loading :BaseCallback
                 slider.value = progress;
             },()=> {
                 text.text = "课本点读资源(2)更新完成";
-                b3 = true;
+                pagesDone = true;
             });
         }
         else
         {
             text.text = "课本点读资源(2)不需要更新...";
-            b3 = true;
+            pagesDone = true;
         }
     }
 }
