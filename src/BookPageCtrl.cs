@@ -396,15 +396,15 @@ public class BookPageCtrl : MonoBehaviour
     private string CalcUnit(int page)
     {
         // Ceiling of page/5: pages 1–5 give "1", 6–10 give "2", and page 0 gives "0".
-        int currentUnit = page / 5;
+        int currentUnit = page / Singleton<E_BookDataManager>.Instance.TK_UNIT_PAGE_COUNT;
 
-        if (page % 5 == 0)
+        if (page % Singleton<E_BookDataManager>.Instance.TK_UNIT_PAGE_COUNT == 0)
         {
-            currentUnit = page / 5;
+            currentUnit = page / Singleton<E_BookDataManager>.Instance.TK_UNIT_PAGE_COUNT;
         }
         else
         {
-            currentUnit = page / 5 + 1;
+            currentUnit = page / Singleton<E_BookDataManager>.Instance.TK_UNIT_PAGE_COUNT + 1;
         }
         Debug.Log("unit: " + currentUnit);
         return "" + currentUnit;
