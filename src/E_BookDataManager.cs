@@ -393,9 +393,7 @@ public class E_BookDataManager : Singleton<E_BookDataManager>
             Debug.Log("ab包为空，不能加载声音");
             bookAB = AssetbundleManager.LoadBookAB(GetBookName(bookType), bookName, unitName);
         }
-        string soundname = pword;
-
-        var tempSound = bookAB.LoadAsset<AudioClip>(soundname);
+        var tempSound = bookAB.LoadAsset<AudioClip>(pword);
 
         bookAB.Unload(false);
 
