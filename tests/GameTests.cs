@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using WELVEVIO;
 using Xunit;
 
-/// <summary>J16-J19: the game list, the picture-choice game, the record game and the results.</summary>
+/// <summary>The game list, the picture-choice game, the record game and the results.</summary>
 [Collection("Scenes")]
 public class GameTests
 {

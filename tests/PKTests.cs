@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J3's PK button and J15 PK setup, with students' clients on the room server stand-in.</summary>
+/// <summary>The start screen's PK button and PK setup, with students' clients on the room server stand-in.</summary>
 [Collection("Scenes")]
 public class PKTests
 {
