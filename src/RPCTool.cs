@@ -114,7 +114,7 @@ public class RPCTool : MonoBehaviour {
 
         Debug.Log("回合结束！");
 
-        SendToAll((Action)RecordBoutOver);
+        SendToAll(RecordBoutOver);
     }
 
     [PunRPC]
@@ -151,7 +151,7 @@ public class RPCTool : MonoBehaviour {
     }
 
     public void OnSelectBoutOver() {
-        SendToAll((Action)SelectBoutOver);
+        SendToAll(SelectBoutOver);
     }
 
     [PunRPC]

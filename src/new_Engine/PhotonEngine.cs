@@ -422,10 +422,7 @@ namespace new_Engine
                 {
                     return check;
                 }
-                TipSingleton tipSingleton = UnityUISingleton<TipSingleton>.Instance;
-                bool waitForClickToClose = true;
-                bool autoDestroy = true;
-                tipSingleton.Show("提示", "是否确认退出？", "确定", delegate
+                UnityUISingleton<TipSingleton>.Instance.Show("提示", "是否确认退出？", "确定", delegate
                 {
                     UnityUISingleton<TipSingleton>.Instance.Show("提示", "正在为您退出程序，请稍等...", "", delegate { }, false, true);
                     //退出登录，记录退出时间
@@ -448,7 +445,7 @@ namespace new_Engine
                             Debug.Log("退出失败：" + uwr.error);
                         }
                     });
-                }, waitForClickToClose, autoDestroy);
+                }, true, true);
                 check = false;
             }
 
