@@ -193,26 +193,26 @@ public class GameDataManager : Singleton<GameDataManager>
     /// True only when that unit is currently selected under that book. False when nothing of that
     /// type is selected.
     /// </summary>
-    public bool ExitBookUnit(BookType bookType, string bookname, string unitname)
+    public bool ExistBookUnit(BookType bookType, string bookname, string unitname)
     {
         bool result = false;
         switch (bookType)
         {
             case BookType.TK:
-                result = ExitBookUnit(ref select_tk_Book, bookname, unitname);
+                result = ExistBookUnit(ref select_tk_Book, bookname, unitname);
                 break;
             case BookType.TKA:
-                result = ExitBookUnit(ref select_tka_Book, bookname, unitname);
+                result = ExistBookUnit(ref select_tka_Book, bookname, unitname);
                 break;
             case BookType.DICTIONARY:
-                result = ExitBookUnit(ref select_dic_Book, bookname, unitname);
+                result = ExistBookUnit(ref select_dic_Book, bookname, unitname);
                 break;
         }
 
         return result;
     }
 
-    private bool ExitBookUnit(ref List<BookInfo> bookInfos, string bookname, string unitname)
+    private bool ExistBookUnit(ref List<BookInfo> bookInfos, string bookname, string unitname)
     {
         var result = false;
         if (bookInfos != null)

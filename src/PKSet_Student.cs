@@ -17,7 +17,7 @@ public class PKSet_Student : BaseStudent
         int teamid;
         isSelect = Singleton<GameDataManager>.Instance.IsGoup(classmateObj.account, out teamid);
         selectObj.gameObject.SetActive(isSelect);
-        StudentState(new_Engine.PhotonEngine.Instance.IsExitStudent(classmateObj.account));
+        StudentState(new_Engine.PhotonEngine.Instance.IsExistStudent(classmateObj.account));
         GetComponent<Button>().onClick.AddListener(OnButtonClicked);
     }
 

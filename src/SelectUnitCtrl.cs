@@ -61,7 +61,7 @@ public class SelectUnitCtrl:MonoBehaviour
         var toggle = unitobj.GetComponent<Toggle>();
         // The toggle's initial state is set before its listener is attached, so restoring a saved
         // selection does not report a change.
-        toggle.isOn = Singleton<GameDataManager>.Instance.ExitBookUnit(_booktype, _bookname, unitname);
+        toggle.isOn = Singleton<GameDataManager>.Instance.ExistBookUnit(_booktype, _bookname, unitname);
 
         var label = unitobj.Find("Item Label").GetComponent<Text>();
         label.text = _booktype.ToString() + " Unit " + unitname;

@@ -61,8 +61,8 @@ public class GameDataManagerTests
         data.AddOrRemoveBookUnit(BookType.TK, "Z", "2", true);
         data.AddOrRemoveBookUnit(BookType.TK, "Z", "2", true);
         Assert.Equal(new List<string> { "1", "2" }, data.GetUnitInSelectBook(BookType.TK, "Z"));
-        Assert.True(data.ExitBookUnit(BookType.TK, "Z", "2"));
-        Assert.False(data.ExitBookUnit(BookType.TKA, "Z", "2"));
+        Assert.True(data.ExistBookUnit(BookType.TK, "Z", "2"));
+        Assert.False(data.ExistBookUnit(BookType.TKA, "Z", "2"));
 
         data.AddOrRemoveBookUnit(BookType.TK, "Z", "1", false);
         data.AddOrRemoveBookUnit(BookType.TK, "Z", "2", false);

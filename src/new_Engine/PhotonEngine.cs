@@ -91,7 +91,7 @@ namespace new_Engine
 
             PhotonNetwork.NickName = DataManager.Instance.LoginData.data.username;
             // The account is the Photon UserId, which RejoinRoom, expected users in CreateRoom and
-            // IsExitStudent all match against.
+            // IsExistStudent all match against.
             PhotonNetwork.NetworkingClient.UserId = DataManager.Instance.LoginData.data.account;
             PhotonNetwork.NetworkingClient.SerializationProtocol = SerializationProtocol.GpBinaryV16;
 
@@ -218,7 +218,7 @@ namespace new_Engine
             PhotonNetwork.Disconnect();
         }
 
-        public bool IsExitStudent(string userid)
+        public bool IsExistStudent(string userid)
         {
             List<Player> players = new List<Player>(PhotonNetwork.CurrentRoom.Players.Values);
             // Other players' UserIds are visible only because the rooms set PublishUserId.
