@@ -237,11 +237,7 @@ namespace WELVEVIO
                     // The leaver's report no longer counts; the finish condition is re-checked
                     // against the lowered num_players.
                     _BoutOverList.Remove(player);
-                    if (_BoutOverList.Count >= num_players)
-                    {
-                        IsReady = true;
-                        _BoutOverList.Clear();
-                    }
+                    CheckBoutOver();
                 }
             }
         }
@@ -298,6 +294,12 @@ namespace WELVEVIO
                 _BoutOverList.Add(player);
             }
             Debug.Log("一个玩家准备就绪！还有" + (num_players - _BoutOverList.Count) + "个玩家没有准备好");
+            CheckBoutOver();
+        }
+
+        /// <summary>Ends the wait once every counted player has reported the bout over.</summary>
+        private void CheckBoutOver()
+        {
             // >= rather than == because num_players can drop below the list count after someone
             // leaves.
             if (_BoutOverList.Count >= num_players)
